@@ -1,0 +1,9 @@
+using System;
+
+namespace Assets.Scripts.Controllers
+{
+    public interface IDestroyable
+    {
+        event Action onDestroy;
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using Assets.Scripts.Controllers;
+using UnityEngine;
+
+public class GameFlow : MonoBehaviour, IDestroyable
+{
+    public event Action onDestroy = delegate { };
+
+    // PauseMenuControl pauses by stopping time.
+    public bool Paused { get { return Time.timeScale == 0; } }
+
+    public void Restart(bool flag)
+    {
+        ResetGame.RestartLevel();
+    }
+
+    public void ExitGame(bool flag)
+    {
+        SoundManager.Instance.StopSFX();
+        Loading.Loader.NextLevelName = "main_menu";
+        Loading.Loader.GoToLoading(false);
+    }
+
+    private void OnDestroy()
+    {
+        onDestroy();
+    }
+}

@@ -634,7 +634,7 @@ public class SurvivalEvent : ScriptableObject
 					bool thisEffect = _successEffects[i].Execute( successCount > 0, protection );
 					if( thisEffect ){
 						
-						if( useDescriptionIfEffects && effectsSinceLastPrebreak == 0){
+						if( useDescriptionIfEffects && successCount == 0){
 							SurvivalGUI.StatusText.Append(Settings.Data.LocalizationManager.GetValue(GetRandomDescription()));
 							SurvivalGUI.AddLineBreak( SurvivalGUI.StatusText, 2, true, true );
 						}
@@ -685,7 +685,7 @@ public class SurvivalEvent : ScriptableObject
 					bool thisEffect = _failEffects[i].Execute( successCount > 0, protection);
 					if( thisEffect ){
 
-						if( useDescriptionIfEffects && effectsSinceLastPrebreak == 0){
+						if( useDescriptionIfEffects && successCount == 0){
 							SurvivalGUI.StatusText.Append(Settings.Data.LocalizationManager.GetValue(GetRandomDescription()));
 							SurvivalGUI.AddLineBreak( SurvivalGUI.StatusText, 2, true, true );
 						}
@@ -732,11 +732,6 @@ public class SurvivalEvent : ScriptableObject
 		
 		if( effectsSinceLastPrebreak > 0 )
 		{
-			if( !prebreakDone )
-			{
-				SurvivalGUI.StatusText.Append( SUPPLY_INTRO );
-			}
-			
 			if( TryToShowSupplyInfo( SurvivalGUI.StatusText, ref prebreakDone ) || prebreakDone )
 			{
 				SurvivalGUI.StatusText.Append( SUPPLY_OUTRO );
@@ -766,6 +761,7 @@ public class SurvivalEvent : ScriptableObject
 			if( !prebreakDone )
 			{
 				SurvivalGUI.AddLineBreak( sb, 1, true, true );
+				sb.Append( SUPPLY_INTRO );
 				prebreakDone = true;
 			}
 		}

@@ -116,6 +116,9 @@ public class SurvivalGUI : ISaveable
 
     private SurvivalControl _survivalControl;
 
+    public const string Markup_Minus = "<img color=\"white\" src=\"minus\" height=\"40\">";
+    public const string Markup_Plus = "<img color=\"white\" src=\"plus\" height=\"40\">";
+
     #region Public API methods
     public SurvivalGUI()
     {

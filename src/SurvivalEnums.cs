@@ -1,0 +1,32 @@
+public enum EDeathReason
+{
+    NONE,
+    HUNGER,
+    THIRST,
+    SICKNESS,
+    INJURIES,
+    INSANITY,
+    KILLED,
+    KILLED_BY_PEOPLE,
+    KILLED_BY_CREATURES,
+    LOST_ON_EXPEDITION,
+    CAPTURED_ON_EXPEDITION
+}
+
+public enum ESurvivalInteractionType
+{
+    NONE,
+    PLAY_SOUND,
+    SHOW_OBJECT,
+    REPORT_FOOD,
+    REPORT_WATER,
+    REPORT_CHARACTER,
+    PLAY_SOUND_GROUP,
+    FLICKER_LIGHTS,
+    TOGGLE_FAN,
+    MAP_MARK,
+    PLAY_RADIO,
+    KILL_FLY,
+    GET_RANDOM_TEXT,
+    CHANGE_HAT
+}

@@ -32,7 +32,7 @@ namespace Assets.Scripts.GUI
 
         void Awake()
         {
-            if (Loading.Loader)
+            if (!Loading.Loader.CircleFader)
             {
                 // Registers itself so the loader can drive the fade.
                 Loading.Loader.CircleFader = this;

@@ -1,0 +1,8 @@
+namespace Assets.GUI
+{
+    public interface ISimpleAnimationable
+    {
+        void Show();
+        void Hide();
+    }
+}

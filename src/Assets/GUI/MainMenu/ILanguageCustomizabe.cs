@@ -1,0 +1,7 @@
+namespace Assets.GUI.MainMenu
+{
+    public interface ILanguageCustomizabe
+    {
+        void LanguageCustomize(string currentLaunguage);
+    }
+}

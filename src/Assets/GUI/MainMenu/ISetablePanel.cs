@@ -1,0 +1,7 @@
+namespace Assets.GUI.MainMenu
+{
+    public interface ISetablePanel
+    {
+        void Set(MenuControl menuControl);
+    }
+}

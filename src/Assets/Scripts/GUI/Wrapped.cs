@@ -1,0 +1,6 @@
+namespace Assets.Scripts.GUI
+{
+    public class Wrapped : UnityEngine.UI.Text
+    {
+    }
+}

@@ -115,7 +115,7 @@ public class ConclusionControl : MonoBehaviour {
         // soundToPlay stays null for RAIDERS with the goal achieved, and for a failed goal with
         // any resolution other than RAIDERS, so nothing plays.
         if (!string.IsNullOrEmpty(soundToPlay)) {
-            GlobalTools.PlaySound(soundToPlay);
+            _jingle = GlobalTools.PlaySound(soundToPlay);
         }
 
 	}

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.GUI;
-using Settings.Data;
 using UnityEngine;
 using UnityEngine.U2D;
 using UnityEngine.UI;
@@ -147,7 +146,7 @@ namespace Assets.GUI.MainMenu
             string achievementDescription;
             string achievementImagePath;
             string achievementRewardText;
-            PlayerProfile.GetAchievementData(id, true,
+            Settings.Data.PlayerProfile.GetAchievementData(id, true,
                 out achievementStringID,
                 out achievementName,
                 out achievementDescription,
@@ -162,7 +161,7 @@ namespace Assets.GUI.MainMenu
                 // grows only once per id.
                 if (Achievements.ContainsKey(id))
                 {
-                    if (PlayerProfile.IsAchievementUnlocked(
+                    if (Settings.Data.PlayerProfile.IsAchievementUnlocked(
                         achievementStringID))
                     {
                         Achievements[id].Set(achievementName,
@@ -180,7 +179,7 @@ namespace Assets.GUI.MainMenu
                 }
                 else
                 {
-                    if (PlayerProfile.IsAchievementUnlocked(
+                    if (Settings.Data.PlayerProfile.IsAchievementUnlocked(
                         achievementStringID))
                     {
                         Achievements.Add(id,

@@ -285,6 +285,7 @@ public class SurvivalControl : MonoBehaviour, IDestroyable
 
         gui.SetStatusText(gui.StatusText.ToString());
         gui.ProcessStatusText3();
+        gui.ScrollStatusPage(0, false, true);
         gui.ShowStatusDoodle3(DOODLE_CHANCE);
         gui.ShowStatusDoodleLong3(DOODLE_CHANCE);
         gui.EnableFly(Random.Range(0, 100) < FLY_CHANCE);

@@ -170,8 +170,6 @@ public static partial class Scenes
             Kit.Set(pause, "_pauseGUI", pauseGui.gameObject);
             Kit.Set(pause, "_gameFlow", flow);
             Kit.Set(pause, "_inputManager", input);
-            // No script of this level allows pausing (in the bunker SurvivalControl does), so the scene allows it.
-            pause.CanPause = true;
         }
 
         // An item as the game's catalogue (Resources/Items.json) describes it.

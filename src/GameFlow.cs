@@ -9,6 +9,16 @@ public class GameFlow : MonoBehaviour, IDestroyable
     // PauseMenuControl pauses by stopping time.
     public bool Paused { get { return Time.timeScale == 0; } }
 
+    // The level's pause menu opens once the level runs.
+    private void Start()
+    {
+        PauseMenuControl pause = FindObjectOfType<PauseMenuControl>();
+        if (pause)
+        {
+            pause.CanPause = true;
+        }
+    }
+
     public void Restart(bool flag)
     {
         ResetGame.RestartLevel();

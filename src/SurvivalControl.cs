@@ -89,11 +89,6 @@ public class SurvivalControl : MonoBehaviour, IDestroyable
         _rationManager = new RationManager();
         _data = new SurvivalData(this);
         _survivalGUI.Initialize();
-        PauseMenuControl pause = FindObjectOfType<PauseMenuControl>();
-        if (pause)
-        {
-            pause.CanPause = true;
-        }
 
         if (session.ToLoad)
         {

@@ -45,8 +45,11 @@ public static partial class Scenes
             Kit.Set(movement, "_limitSpeed", false);
             Kit.Set(movement, "_collisionEffect", Engine.Prefab(Kit.Obj("CollisionEffect", prefabs)).AddComponent<ParticleSystem>());
             // Inactive until the first run, as PlayerMovement switches them on.
-            Kit.Set(movement, "_currentRunTrail1", Kit.Add<ParticleSystem>("Trail1", player.transform, false));
-            Kit.Set(movement, "_currentRunTrail2", Kit.Add<ParticleSystem>("Trail2", player.transform, false));
+            ParticleSystem trail1 = Kit.Add<ParticleSystem>("Trail1", player.transform, false);
+            ParticleSystem trail2 = Kit.Add<ParticleSystem>("Trail2", player.transform, false);
+            trail1.disableOnStop = trail2.disableOnStop = true;
+            Kit.Set(movement, "_currentRunTrail1", trail1);
+            Kit.Set(movement, "_currentRunTrail2", trail2);
             Kit.Set(movement, "animator", animator);
             Kit.Set(movement, "characterController", controller);
             PlayerInteraction interaction = player.AddComponent<PlayerInteraction>();
@@ -108,7 +111,9 @@ public static partial class Scenes
 
             CollectGUI collect = Kit.Add<CollectGUI>("CollectGUI", hud);
             CollectItem collectItem = Engine.Prefab(Kit.Obj("CollectItem", prefabs)).AddComponent<CollectItem>();
-            Kit.Set(collectItem, "rectTransform", collectItem.gameObject.AddComponent<RectTransform>());
+            RectTransform collectRect = collectItem.gameObject.AddComponent<RectTransform>();
+            collectRect.sizeDelta = new Vector2(90f, 90f);
+            Kit.Set(collectItem, "rectTransform", collectRect);
             Kit.Set(collectItem, "_image", collectItem.gameObject.AddComponent<Image>());
             Kit.Set(collectItem, "_spriteAtlas", new SpriteAtlas());
             Kit.Set(collectItem, "_show", Scale("Show", collectItem, 0f, 1f, 0.3f));

@@ -1941,7 +1941,7 @@ public class Character : ISaveable
 
 	public bool SetDead(EDeathReason reason = EDeathReason.KILLED)
 	{
-		if (!CanDie())
+		if (_dead || !CanDie())
 			return false;
 
 		TerminateExpedition();

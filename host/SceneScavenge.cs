@@ -15,6 +15,7 @@ public static partial class Scenes
 {
     static void BuildScavenge()
     {
+        Kit.Add<ResolutionHandler>("ResolutionHandler");
         ScavengeScene.Build();
     }
 

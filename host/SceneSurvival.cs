@@ -19,6 +19,7 @@ public static partial class Scenes
     static void BuildSurvival()
     {
         Kit.Add<EventSystem>("EventSystem");
+        Kit.Add<ResolutionHandler>("ResolutionHandler");
         Kit.Add<Camera>("Main Camera").transform.position = new Vector3(0f, 0f, -10f);
         SurvivalControl control = Kit.Add<SurvivalControl>("SurvivalControl");
         SurvivalGUI gui = new SurvivalGUI();

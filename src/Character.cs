@@ -1719,16 +1719,16 @@ public class Character : ISaveable
 		switch(Name)
 		{
 			case "dad":
-				Settings.Data.PlayerProfile.AddRecord("DadExpeditions", 1);
+				Settings.Data.PlayerProfile.AddRecord("DadExpeditions", Settings.Data.PlayerProfile.GetRecord<int>("DadExpeditions") + 1);
 			break;
 			case "mom":
-				Settings.Data.PlayerProfile.AddRecord("MomExpeditions", 1);
+				Settings.Data.PlayerProfile.AddRecord("MomExpeditions", Settings.Data.PlayerProfile.GetRecord<int>("MomExpeditions") + 1);
 			break;
 			case "son":
-				Settings.Data.PlayerProfile.AddRecord("SonExpeditions", 1);
+				Settings.Data.PlayerProfile.AddRecord("SonExpeditions", Settings.Data.PlayerProfile.GetRecord<int>("SonExpeditions") + 1);
 			break;
 			case "daughter":
-				Settings.Data.PlayerProfile.AddRecord("DaughterExpeditions", 1);
+				Settings.Data.PlayerProfile.AddRecord("DaughterExpeditions", Settings.Data.PlayerProfile.GetRecord<int>("DaughterExpeditions") + 1);
 			break;
 		}
 	}

@@ -198,7 +198,6 @@ namespace UnityEngine {
             if (pressed ? held.Add(key) : held.Remove(key)) (pressed ? down : up).Add(key);
         }
 
-        public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
         // A button is named after its key.

@@ -79,7 +79,6 @@ namespace UnityEngine {
             c.Run();
             return c;
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
         public void StopAllCoroutines() {
             foreach (var c in Engine.coroutines.Where(c => c.owner == (object)this).ToList()) c.Stop();
         }

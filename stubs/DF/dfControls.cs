@@ -9,15 +9,7 @@ using UnityEngine;
 public delegate void dfMouseEventHandler(dfControl control, dfMouseEventArgs mouseEvent);
 public delegate void PropertyChangedEventHandler<T>(dfControl control, T value);
 
-public class dfMouseEventArgs
-{
-    public dfControl Source { get; private set; }
-
-    public dfMouseEventArgs(dfControl source)
-    {
-        Source = source;
-    }
-}
+public class dfMouseEventArgs { }
 
 public abstract class dfControl : MonoBehaviour
 {
@@ -133,7 +125,7 @@ public abstract class dfControl : MonoBehaviour
         var manager = GetManager();
         var input = manager != null ? manager.GetComponent<dfInputManager>() : null;
         if (input != null && !input.enabled) return false;
-        if (Click != null) Click(this, new dfMouseEventArgs(this));
+        if (Click != null) Click(this, new dfMouseEventArgs());
         return true;
     }
 }

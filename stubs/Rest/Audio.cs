@@ -61,11 +61,6 @@ namespace UnityEngine
             _start = Now;
         }
 
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
-        {
-            if (clip != null) Debug.Log("[sound] play " + clip.name);
-        }
-
         public void Stop()
         {
             _playing = false;

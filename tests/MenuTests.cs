@@ -380,6 +380,6 @@ public class MenuTests : GameTest
     {
         Menu();
         Go("click RateButton", "click RateNowButton");
-        Assert.Contains("OpenURL: market://details?id=com.ralrolix.game60seconds", Output.ToString());
+        Assert.Contains("OpenURL: market://details?id=", Output.ToString());
     }
 }

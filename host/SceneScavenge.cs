@@ -67,6 +67,10 @@ public static partial class Scenes
             Pickable("Axe", "axe", 1f, 11f);
             Pickable("Medkit", "medkit", -1f, 11f);
             Pickable("Soup2", "food", -8f, 4f);
+            // The family is carried to the shelter like the supplies.
+            Family("Mom", 3f, -3f);
+            Family("Son", -4f, 8f);
+            Family("Daughter", 4f, 8f);
             Kit.Add<ShelterInventory>("Shelter").transform.position = new Vector3(0f, 0f, -6f);
 
             DestructionEffector crate = Body("Crate", 4f, 2f).gameObject.AddComponent<DestructionEffector>();
@@ -185,6 +189,16 @@ public static partial class Scenes
             item.name = name;
             item.transform.position = new Vector3(x, 0f, z);
             return item;
+        }
+
+        static Item Family(string name, float x, float z)
+        {
+            Item member = Kit.Add<Item>(name);
+            Kit.Set(member, "_survivalName", name.ToLowerInvariant());
+            Kit.Set(member, "_iconName", "icon_" + name.ToLowerInvariant());
+            Kit.Set(member, "_weight", 2);
+            member.transform.position = new Vector3(x, 0f, z);
+            return member;
         }
 
         static Rigidbody Body(string name, float x, float z)

@@ -41,6 +41,8 @@ public class GameSessionData : MonoBehaviour
     public int FamilyMembersCollected { get; private set; }
     public int WaterCollected { get; private set; }
     public int FoodCollected { get; private set; }
+    // The family members and items (not food or water) carried to the shelter, by name.
+    public List<string> ShelteredNames { get; set; } = new List<string>();
 
     // Games without a scavenge phase start in the bunker.
     public bool GotToBunker
@@ -106,6 +108,7 @@ public class GameSessionData : MonoBehaviour
         CurrentGameStage = ECurrentGameStage.MENU;
         SetScavengeData(0, 0);
         SetSurvivalData(false, false, 0, 0, 0, 0);
+        ShelteredNames = new List<string>();
     }
 }
 

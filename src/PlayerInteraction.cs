@@ -105,7 +105,7 @@ public class PlayerInteraction : MonoBehaviour
         _busy = false;
     }
 
-    private bool IsInShelter()
+    public bool IsInShelter()
     {
         ShelterInventory shelter = GlobalTools.GetShelterInventory();
         return shelter && Vector3.Distance(shelter.transform.position, transform.position) <= _shelterRadius;

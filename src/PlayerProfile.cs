@@ -231,6 +231,18 @@ public class PlayerProfile
         return _data.Challenges.Exists(c => c.Name == challengeName);
     }
 
+    /// <summary>Records the challenge as completed with its seconds or days and today's date, and unlocks its reward.</summary>
+    public void CompleteChallenge(GameSetup challenge, float data)
+    {
+        _data.Challenges.RemoveAll(c => c.Name == challenge.name);
+        _data.Challenges.Add(new ChallengeEntry { Name = challenge.name, Data = data, Timestamp = DateTime.Now.ToString("s", System.Globalization.CultureInfo.InvariantCulture) });
+        if (!string.IsNullOrEmpty(challenge.RewardId) && !_data.Unlocks.Contains(challenge.RewardId))
+        {
+            _data.Unlocks.Add(challenge.RewardId);
+        }
+        Save();
+    }
+
     public void GetChallengeCompletionData(string challengeName, out float data, out DateTime timestamp)
     {
         ChallengeEntry entry = _data.Challenges.Find(c => c.Name == challengeName);

@@ -13,6 +13,7 @@ public class GameFlow : MonoBehaviour, IDestroyable
     public event Action onDestroy = delegate { };
 
     private readonly List<string> _collectList = new List<string>();
+    private ShelterInventory _shelter;
     private float _runTime;
     private float _elapsed;
     private bool _over;
@@ -29,6 +30,7 @@ public class GameFlow : MonoBehaviour, IDestroyable
             pause.CanPause = true;
         }
 
+        _shelter = GlobalTools.GetShelterInventory();
         GameSessionData session = GameSessionData.Instance;
         session.CurrentGameStage = ECurrentGameStage.SCAVENGE;
         // The menu sets no times for the tutorial and the challenges: their difficulty gives them.
@@ -54,14 +56,13 @@ public class GameFlow : MonoBehaviour, IDestroyable
             return;
         }
         _elapsed += Time.deltaTime;
-        ShelterInventory shelter = GlobalTools.GetShelterInventory();
-        if (_collectList.Count > 0 && HoldsAll(shelter.GetItems()))
+        if (_collectList.Count > 0 && HoldsAll(_shelter.GetItems()))
         {
             WinChallenge();
         }
         else if (_elapsed >= _runTime)
         {
-            BombFalls(shelter.GetItems());
+            BombFalls(_shelter.GetItems());
         }
     }
 

@@ -194,6 +194,18 @@ public class SurvivalTests : GameTest
         Assert.DoesNotContain(C.TheEventManager.Events, e => e.Name == "Spiders");
     }
 
+    [Fact]
+    public void AnsweringTheRadioCallWinsASurvivalGame()
+    {
+        Start(items: 14, food: 20, water: 20);
+        NextDayUntil(e => e.Name == "Radio");
+        Run("click ButtonYes", "click NextDay");
+        Assert.True(Conclusion.GoalAchieved);
+        Assert.Equal(1, Record("SurvivedSurvival"));
+        Play(4);
+        Assert.Equal("YOU SURVIVED UNTIL RESCUE.", Find<Wrapped>("EndingText").text);
+    }
+
     static SurvivalEvent Event(string json)
     {
         SurvivalEvent ev = ScriptableObject.CreateInstance<SurvivalEvent>();

@@ -17,7 +17,8 @@ public enum EEventEffectAction
 	MAKE_SICK,
 	HEAL,
 	CHANGE_SANITY,
-	ACHIEVE_GOAL
+	ACHIEVE_GOAL,
+	DEFEND_BUNKER
 }
 
 [Serializable()]
@@ -118,6 +119,9 @@ public class EventEffect
 			return true;
 		case EEventEffectAction.ACHIEVE_GOAL:
 			manager.GoalAchieved = true;
+			return true;
+		case EEventEffectAction.DEFEND_BUNKER:
+			GameSessionData.Instance.Conclusion.TimesDefendedBunker++;
 			return true;
 		}
 		

@@ -261,7 +261,7 @@ public class SurvivalTests : GameTest
     }
 
     [Fact]
-    public void ItemDecisionsFailOrDamageTheItemUsed()
+    public void ItemDecisionsFailOrDamageTheItemUsedAndARepelledRaidCounts()
     {
         Start(items: 14, food: 20, water: 20);
         NextDayUntil(e => e.Name == "Spiders");
@@ -277,6 +277,7 @@ public class SurvivalTests : GameTest
         Assert.False(C.Data.IsAvailable("rifle"));
         Assert.Contains("rifle", (List<string>)Field(C.Data, "_damagedItems"));
         Assert.Contains(C.TheEventManager.Stories, s => s.Text == "We fought off the raiders.");
+        Assert.Equal(1, Conclusion.TimesDefendedBunker);
     }
 
     [Fact]

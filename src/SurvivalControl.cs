@@ -149,7 +149,7 @@ public class SurvivalControl : MonoBehaviour, IDestroyable
     /// <summary>
     /// Ends the day: the current event with the player's decision, the rations, the expedition,
     /// the characters' day, their status lines in the journal, the next event, the save; then the
-    /// end of the game when nobody is left (or the goal is reached), else the next day starts.
+    /// end of the game when nobody is left in the shelter (or the goal is reached), else the next day starts.
     /// </summary>
     public void NextDay()
     {
@@ -253,7 +253,7 @@ public class SurvivalControl : MonoBehaviour, IDestroyable
         BeginDay(_eventManager.SelectNextEvent(_data.DaysSurvived));
         Save();
         PlayDaySound(ref _endDaySound, "DayEnd");
-        if (!AnyoneAlive || _eventManager.GoalAchieved)
+        if (Headcount == 0 || _eventManager.GoalAchieved)
         {
             EndGame();
             return;
@@ -426,7 +426,8 @@ public class SurvivalControl : MonoBehaviour, IDestroyable
         ConclusionData conclusion = GameSessionData.Instance.Conclusion;
         conclusion.DaysSurvived = _data.DaysSurvived;
         conclusion.GoalAchieved = _eventManager.GoalAchieved;
-        conclusion.ControlCharsAlive = AnyoneAlive;
+        conclusion.ControlCharsAlive = Headcount > 0;
+        conclusion.AbsenceFail = AnyoneAlive && Headcount == 0;
         conclusion.Resolution = conclusion.GoalAchieved ? EGameResolution.ARMY_RESCUE : EGameResolution.NONE;
         conclusion.SurvivedChars.Clear();
         foreach (Character c in _characterManager.Characters.FindAll(c => !c.Dead))

@@ -311,6 +311,22 @@ public class SurvivalTests : GameTest
     }
 
     [Fact]
+    public void SendingOutTheLastOneInTheShelterEndsInAbsence()
+    {
+        Start(items: 0);
+        foreach (string name in new[] { "mom", "son", "daughter" })
+        {
+            Ch(name).SetDead();
+        }
+        NextDayUntil(e => e.ForceExpedition);
+        Run("click SendDad", "click NextDay");
+        Assert.True(Conclusion.AbsenceFail);
+        Assert.Equal((1, 0), (Record("PerishedSurvival"), Record("SurvivedSurvival")));
+        Play(4);
+        Assert.Equal("THE BUNKER STOOD EMPTY FOR TOO LONG.", Find<Wrapped>("EndingText").text);
+    }
+
+    [Fact]
     public void ExpeditionsAreLostOrCapturedUnlessRiskFree()
     {
         Start(items: 0);

@@ -216,9 +216,10 @@ public class SurvivalControl : MonoBehaviour, IDestroyable
             c.Update(_data.DaysSurvived, _characterManager, ref back);
             if (back)
             {
-                int items = _data.AvailableItems.Count + c.Inventory.Count;
+                // The pieces in the shelter now that were not there before: the packed ones and the finds.
+                List<string> before = new List<string>(_data.AvailableItems);
                 c.ComeBackFromExpedition();
-                conclusion.ItemsBroughtBack += Mathf.Max(0, _data.AvailableItems.Count - items);
+                conclusion.ItemsBroughtBack += _data.AvailableItems.FindAll(n => !before.Remove(n)).Count;
             }
         }
         foreach (Character dead in family.FindAll(c => c.Dead && c.DeadChanged))

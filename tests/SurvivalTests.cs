@@ -306,7 +306,7 @@ public class SurvivalTests : GameTest
         Assert.True(C.Data.IsAvailable("map"));
         Assert.False(C.Data.IsAvailable("padlock"));
         Assert.Empty(dad.Inventory);
-        Assert.Equal(1, Conclusion.SuccessfulExpeditions);
+        Assert.Equal((1, 2), (Conclusion.SuccessfulExpeditions, Conclusion.ItemsBroughtBack));
         Assert.Contains("[sound] play BunkerDoorOpen", Output.ToString());
     }
 

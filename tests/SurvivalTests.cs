@@ -206,6 +206,22 @@ public class SurvivalTests : GameTest
         Assert.Equal("YOU SURVIVED UNTIL RESCUE.", Find<Wrapped>("EndingText").text);
     }
 
+    [Fact]
+    public void ASurvivalChallengeStartsAsItsDescriptionSays()
+    {
+        Load("main_menu");
+        Play(2);
+        foreach (string command in new[] { "click PlayButton", "click ChallengesButton", "click SortSurvival", "click Challenge4" })
+        {
+            Run(command);
+            Play(0.6f);
+        }
+        Assert.Equal("Dad starts alone in the bunker with no supplies.\nWin: be rescued while he lives.", Find<Wrapped>("ModeDescription").text);
+        Run("click StartButton");
+        Play(8);
+        Assert.Equal((1, 0f, 0f, 0), (C.Headcount, C.TheRationManager.Food, C.TheRationManager.Water, C.Data.AvailableItems.Count));
+    }
+
     static SurvivalEvent Event(string json)
     {
         SurvivalEvent ev = ScriptableObject.CreateInstance<SurvivalEvent>();

@@ -166,10 +166,17 @@ public static class Commands
         }
     }
 
+    // A Daikon Forge slider takes the drag from its input manager; the rest from the held pointer.
     static void Drag(string name, float dx, float dy)
     {
         Input(name, go =>
         {
+            dfSlider slider = go.GetComponent<dfSlider>();
+            if (slider != null)
+            {
+                Report(go.name, slider.DoDrag(new Vector2(dx, dy)));
+                return;
+            }
             if (_held != go)
             {
                 _held = EventSystem.Down(go, Point(go)) ? go : null;

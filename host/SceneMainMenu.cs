@@ -268,9 +268,11 @@ public static partial class Scenes
             return Kit.Set(game, "gameModeImage", Kit.Add<Image>(name + "Icon", game));
         }
 
+        // 100 pixels wide: a drag by DX moves the value by DX percent of its range.
         static Slider Slide(string name, Component parent, float min, float max, UnityAction<float> onChange)
         {
             Slider slider = Kit.Add<Slider>(name, parent);
+            slider.GetComponent<RectTransform>().sizeDelta = new Vector2(100f, 20f);
             slider.minValue = min;
             slider.maxValue = max;
             slider.onValueChanged.AddListener(onChange);

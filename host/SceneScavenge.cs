@@ -250,9 +250,11 @@ public static partial class Scenes
             };
         }
 
+        // 100 pixels wide, as the options' sliders.
         static void Slider(string name, Component parent, float max, Action<float> set)
         {
             dfSlider slider = Kit.Add<dfSlider>(name, parent);
+            slider.Width = 100f;
             slider.MaxValue = max;
             slider.ValueChanged += (control, value) => set(value);
         }

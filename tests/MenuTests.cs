@@ -127,17 +127,17 @@ public class MenuTests : GameTest
         Go("click OptionsButton");
         Assert.Equal("1.0", Text("Version"));
 
-        Find<Slider>("SfxSlider").value = 0.6f;
+        Run("drag SfxSlider 30 0");
         Play(0.05f);
         Assert.Equal(0.3f, SoundManager.Instance.SfxVolume);
         Play(0.1f);
         Assert.Equal(0.6f, SoundManager.Instance.SfxVolume);
-        Find<Slider>("RotationSlider").value = 0.5f;
+        Run("drag RotationSlider -100 0");
         Go("click ApplyButton");
         Assert.True(Shown("ButtonPanel"));
 
         Restart();
-        Assert.Equal(new[] { 0.6f, 0.4f, 0.5f }, Sliders);
+        Assert.Equal(new[] { 0.6f, 0.4f, 0.1f }, Sliders);
         Assert.Equal(0.6f, SoundManager.Instance.SfxVolume);
     }
 
@@ -146,10 +146,8 @@ public class MenuTests : GameTest
     {
         Write("settings.json", "{\"VolumeSfx\":0.2,\"VolumeMusic\":0.3,\"PinnedStick\":true}");
         Menu();
-        Go("click OptionsButton", "click PinnedStickToggle");
-        Find<Slider>("MusicSlider").value = 0.9f;
-        Play(0.2f);
-        Assert.Equal(0.9f, SoundManager.Instance.MusicVolume);
+        Go("click OptionsButton", "click PinnedStickToggle", "drag MusicSlider 100 0");
+        Assert.Equal(1f, SoundManager.Instance.MusicVolume);
         Go("click RejectButton");
         Assert.Equal(0.3f, SoundManager.Instance.MusicVolume);
         Assert.Equal(0.3f, Settings.Data.VolumeMusic);

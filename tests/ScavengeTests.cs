@@ -259,9 +259,8 @@ public class ScavengeTests : GameTest
         Level();
         Assert.Equal((0.3f, 0.7f, 1.5f), (Find<dfSlider>("SliderSfx").Value, Find<dfSlider>("SliderMusic").Value, Find<dfSlider>("SliderSensitivity").Value));
         Run("key Escape");
-        Find<dfSlider>("SliderMusic").Value = 0.2f;
-        Run("click ApplyButton");
-        Assert.Equal((0.2f, 0.3f), (new SettingsData().VolumeMusic, SoundManager.Instance.SfxVolume));
+        Run("drag SliderMusic -100 0", "click ApplyButton");
+        Assert.Equal((0f, 0.3f), (new SettingsData().VolumeMusic, SoundManager.Instance.SfxVolume));
     }
 
     [Fact]

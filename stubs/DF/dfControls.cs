@@ -1,6 +1,7 @@
 // Stand-in for the Daikon Forge GUI asset: controls, the GUI manager, input manager, atlas and data proxy.
 // GUI coordinates: one world unit is one GUI pixel, y grows downwards (Position is transform.position
-// with y flipped, RelativePosition the same for localPosition). The host clicks a control with DoClick().
+// with y flipped, RelativePosition the same for localPosition). The host clicks a control with DoClick()
+// and drags a slider with DoDrag().
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
@@ -117,16 +118,22 @@ public abstract class dfControl : MonoBehaviour
     // No anchoring is modelled, so there is no layout to recompute.
     public void ResetLayout() { }
 
-    // A click as the input manager delivers it: only to a visible, enabled control while the
-    // dfInputManager beside its GUI manager (if any) is enabled. Returns whether it was delivered.
+    // A click as the input manager delivers it (see TakesInput). Returns whether it was delivered.
     public bool DoClick()
+    {
+        if (!TakesInput()) return false;
+        if (Click != null) Click(this, new dfMouseEventArgs());
+        return true;
+    }
+
+    // Input reaches only a visible, enabled control while the dfInputManager beside its GUI
+    // manager (if any) is enabled.
+    protected bool TakesInput()
     {
         if (!isActiveAndEnabled || !IsVisible) return false;
         var manager = GetManager();
         var input = manager != null ? manager.GetComponent<dfInputManager>() : null;
-        if (input != null && !input.enabled) return false;
-        if (Click != null) Click(this, new dfMouseEventArgs());
-        return true;
+        return input == null || input.enabled;
     }
 }
 
@@ -201,6 +208,14 @@ public class dfSlider : dfControl
     public void OnValueChanged()
     {
         if (ValueChanged != null) ValueChanged(this, _value);
+    }
+
+    // A drag as the input manager delivers it: the value moves by the drag to the right over Width.
+    public bool DoDrag(Vector2 delta)
+    {
+        if (!TakesInput() || Width <= 0f) return false;
+        Value += delta.x / Width * (MaxValue - MinValue);
+        return true;
     }
 }
 

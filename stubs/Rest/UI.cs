@@ -102,7 +102,8 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable
+    [RequireComponent(typeof(RectTransform))]
+    public class Slider : Selectable, IDragHandler
     {
         public class SliderEvent : UnityEvent<float> { }
 
@@ -122,6 +123,14 @@ namespace UnityEngine.UI
                 _value = v;
                 onValueChanged.Invoke(v);
             }
+        }
+
+        // A drag moves the value by the pointer's move to the right over the slider's width.
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            var width = ((RectTransform)transform).sizeDelta.x;
+            if (IsActive() && IsInteractable() && width > 0f)
+                value += eventData.delta.x / width * (maxValue - minValue);
         }
     }
 

@@ -51,7 +51,7 @@ public static partial class Scenes
             ButtonPanel buttons = Panel<ButtonPanel>("ButtonPanel", true);
             Nav("PlayButton", buttons, "PLAY", View.MENU_GAME_MODE);
             Kit.Set(buttons, "_continueButton", Btn("ContinueButton", buttons, "CONTINUE", menu.MajorButtonClick, menu.ContinueGame));
-            Nav("OptionsButton", buttons, "OPTIONS", View.MENU_SETTINGS);
+            Button optionsButton = Nav("OptionsButton", buttons, "OPTIONS", View.MENU_SETTINGS);
             Nav("ScoresButton", buttons, "SCORES", View.MENU_ACHIEVEMENTS);
             Btn("CreditsButton", buttons, "CREDITS", menu.MinorButtonClick, menu.ShowCredits, () => menu.SetCurrnetMenuPanel((int)View.MENU_CREDITS));
             Nav("RateButton", buttons, "RATE US", View.MENU_RATE);
@@ -131,6 +131,8 @@ public static partial class Scenes
             Check("DisableFlashesToggle", options, "DISABLE FLASHES", menu.DisableFlashes, v => menu.DisableFlashes = v);
             Check("DataLoggingToggle", options, "GAMEPLAY DATA LOGGING", menu.GameplayDataLogging, v => menu.GameplayDataLogging = v);
             Wrapped language = Label("Language", options, menu.CurrentLanguage);
+            // The label shows the setting's language whenever the panel shows.
+            optionsButton.onClick.AddListener(() => language.text = menu.CurrentLanguage);
             Btn("PrevLanguage", options, "<", menu.MinorButtonClick, menu.PrevLanguage, () => language.text = menu.CurrentLanguage);
             Btn("NextLanguage", options, ">", menu.MinorButtonClick, menu.NextLanguage, () => language.text = menu.CurrentLanguage);
             Btn("ApplyButton", options, "APPLY", menu.MinorButtonClick, menu.ApplySettings, menu.SetPreviousPanel);

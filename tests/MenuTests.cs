@@ -146,14 +146,16 @@ public class MenuTests : GameTest
     {
         Write("settings.json", "{\"VolumeSfx\":0.2,\"VolumeMusic\":0.3,\"PinnedStick\":true}");
         Menu();
-        Go("click OptionsButton", "click PinnedStickToggle", "drag MusicSlider 100 0");
+        Go("click OptionsButton", "click PinnedStickToggle", "drag MusicSlider 100 0", "click NextLanguage");
         Assert.Equal(1f, SoundManager.Instance.MusicVolume);
         Go("click RejectButton");
         Assert.Equal(0.3f, SoundManager.Instance.MusicVolume);
         Assert.Equal(0.3f, Settings.Data.VolumeMusic);
         Assert.True(Settings.Data.PinnedStick);
 
-        Go("click OptionsButton", "click ResetButton");
+        Go("click OptionsButton");
+        Assert.Equal("ENGLISH", Text("Language"));
+        Go("click ResetButton");
         Play(3);
         Assert.Equal(new[] { 1f, 0.7f, 1f }, Sliders);
         Restart();

@@ -205,15 +205,36 @@ public static class Commands
             {
                 continue;
             }
-            foreach (Behaviour label in t.gameObject.GetComponents<Behaviour>())
+            foreach (Behaviour part in t.gameObject.GetComponents<Behaviour>())
             {
-                string text = label is Text ui ? ui.text : label is dfLabel df ? df.Text : label is dfRichTextLabel rich ? rich.Text : null;
-                if (label.isActiveAndEnabled && !string.IsNullOrEmpty(text))
+                string text = Seen(part);
+                if (part.isActiveAndEnabled && !string.IsNullOrEmpty(text))
                 {
                     Console.WriteLine(t.name + ": " + text.TrimEnd().Replace("\n", "\n    "));
                 }
             }
         }
+    }
+
+    // What the screen shows of it: a text, a picture by its sprite's name in brackets, a slider's value.
+    static string Seen(Behaviour part)
+    {
+        switch (part)
+        {
+            case Text ui: return ui.text;
+            case dfLabel df: return df.Text;
+            case dfRichTextLabel rich: return rich.Text;
+            case Image image: return image.sprite == null || image.sprite.name == "" ? null : "[" + image.sprite.name + "]";
+            case dfSprite sprite: return string.IsNullOrEmpty(sprite.SpriteName) ? null : "[" + sprite.SpriteName + "]";
+            case Slider slider: return SliderValue(slider.value, slider.minValue, slider.maxValue);
+            case dfSlider slider: return SliderValue(slider.Value, slider.MinValue, slider.MaxValue);
+            default: return null;
+        }
+    }
+
+    static string SliderValue(float value, float min, float max)
+    {
+        return string.Format(CultureInfo.InvariantCulture, "slider {0:0.##} of {1:0.##}..{2:0.##}", value, min, max);
     }
 
     static Vector2 Point(GameObject go)

@@ -226,6 +226,11 @@ public static partial class Scenes
     {
         CharBodyPartData part = Df<dfSprite>(name, body, false).gameObject.AddComponent<CharBodyPartData>();
         Kit.Set(part, "_bodyPartType", type);
+        if (type != CharBodyPartData.EBodyPartType.HAT)
+        {
+            // Its picture is named after the character and the part; a hat's comes with the hat.
+            part.GetComponent<dfSprite>().SpriteName = body.name + "_" + name;
+        }
         if (state != "")
         {
             Kit.Set(part, "_" + state, true);

@@ -184,7 +184,7 @@ public class BunkerTests : GameTest
         Run("click NextDay");
         Assert.Equal(new[] { "body_hurt", "head_hurt", "bandage", "hair", "hat" }, Shown("dad"));
         Run("click dad", "click dad");
-        Assert.Equal("hat_cap_dad_a", ((dfSprite)Part("dad", "hat")).SpriteName);
+        Assert.Equal(new[] { "body_hurt: [dad_body_hurt]", "head_hurt: [dad_head_hurt]", "bandage: [dad_bandage]", "hat: [hat_cap_dad_a]", "body: [mom_body]" }, Show().Take(5));
         Assert.False(Part("dad", "hair").IsVisible);
         Assert.Null(Tip(2));
     }

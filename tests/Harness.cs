@@ -38,6 +38,14 @@ public abstract class GameTest : IDisposable
         }
     }
 
+    /// <summary>The lines that the typed `show` prints.</summary>
+    protected string[] Show()
+    {
+        int from = Output.GetStringBuilder().Length;
+        Commands.Run("show");
+        return Output.ToString().Substring(from).Split('\n', StringSplitOptions.RemoveEmptyEntries);
+    }
+
     /// <summary>Runs that much game time in frames, without waiting for the wall clock.</summary>
     protected static void Play(float seconds)
     {

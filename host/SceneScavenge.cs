@@ -110,6 +110,8 @@ public static partial class Scenes
                 Kit.Set(slot, "_spriteAtlas", new SpriteAtlas());
                 slot._swapEventsBinding = Binding(slot.gameObject, Scale("Swap" + i, slot, 0f, 1f, 0.75f));
                 slot._dataObjectProxy = slot.gameObject.AddComponent<dfDataObjectProxy>();
+                Bind(slot, "_item" + i, "ImageName");
+                Bind(slot, "_item" + i + "Opacity", "Opacity");
                 slots.Add(slot);
             }
             Kit.Set(bag, "_items", slots);
@@ -248,6 +250,16 @@ public static partial class Scenes
                 pause.ButtonClick();
                 action();
             };
+        }
+
+        // The slot shows a member of the PlayerInventory its proxy holds.
+        static void Bind(Slot slot, string member, string property)
+        {
+            dfPropertyBinding binding = slot.gameObject.AddComponent<dfPropertyBinding>();
+            binding.DataSource = slot._dataObjectProxy;
+            binding.SourceMember = member;
+            binding.DataTarget = slot;
+            binding.TargetMember = property;
         }
 
         // 100 pixels wide, as the options' sliders.

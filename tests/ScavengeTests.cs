@@ -16,6 +16,7 @@ public class ScavengeTests : GameTest
     static float Shown(string name) => GameObject.Find(name).transform.localScale.x;
     static string SceneName => SceneManager.GetActiveScene().name;
     static double X(Component c) => Math.Round(c.transform.localPosition.x);
+    string[] SlotsShown() => Show().Where(l => l.StartsWith("Slot")).ToArray();
     int Lines(string text) => Output.ToString().Split('\n').Count(l => l.Contains(text));
 
     void Level(EGameType type = EGameType.SCAVENGE)
@@ -110,7 +111,7 @@ public class ScavengeTests : GameTest
         Play(1);
         Run("click InputArea");
         Play(2);
-        Assert.Equal(new[] { "icon_soup", "icon_radio", "icon_slot_blocked", "icon_slot_free" }, Slots);
+        Assert.Equal(new[] { "Slot1: [icon_soup]", "Slot2: [icon_radio]", "Slot3: [icon_slot_blocked]", "Slot4: [icon_slot_free]" }, SlotsShown());
         Assert.Null(GameObject.Find("Soup1"));
         Assert.Equal(0f, Shown("icon_radio"));
         Assert.Equal(("icon_medkit", 0.0), (collect[0].name, X(collect[0])));
@@ -123,7 +124,7 @@ public class ScavengeTests : GameTest
         Run("click InputArea");
         Play(1);
         Assert.Equal(new[] { "food", "radio" }, Shelter.GetItems().Select(i => i.SurvivalName));
-        Assert.All(Slots, s => Assert.Equal("icon_slot_free", s));
+        Assert.All(SlotsShown(), s => Assert.EndsWith(": [icon_slot_free]", s));
     }
 
     [Fact]

@@ -1,9 +1,10 @@
-// Stand-in for the Daikon Forge GUI asset: controls, the GUI manager, input manager, atlas and data proxy.
+// Stand-in for the Daikon Forge GUI asset: controls, the GUI manager, input manager, atlas, data proxy and binding.
 // GUI coordinates: one world unit is one GUI pixel, y grows downwards (Position is transform.position
 // with y flipped, RelativePosition the same for localPosition). The host clicks a control with DoClick()
 // and drags a slider with DoDrag().
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
@@ -259,4 +260,29 @@ public class dfInputManager : MonoBehaviour { }
 public class dfDataObjectProxy : MonoBehaviour
 {
     public object Data { get; set; }
+}
+
+// Each frame copies the member SourceMember of DataSource (of the object a dfDataObjectProxy
+// holds) to the member TargetMember of DataTarget, when its value has changed.
+public class dfPropertyBinding : MonoBehaviour
+{
+    private const BindingFlags Members = BindingFlags.Public | BindingFlags.Instance;
+
+    public Component DataSource;
+    public string SourceMember;
+    public Component DataTarget;
+    public string TargetMember;
+
+    private object _last;
+
+    private void Update()
+    {
+        var proxy = DataSource as dfDataObjectProxy;
+        var source = proxy != null ? proxy.Data : DataSource;
+        if (source == null || DataTarget == null) return;
+        var value = source.GetType().InvokeMember(SourceMember, Members | BindingFlags.GetField | BindingFlags.GetProperty, null, source, null);
+        if (value == null || value.Equals(_last)) return;
+        _last = value;
+        DataTarget.GetType().InvokeMember(TargetMember, Members | BindingFlags.SetField | BindingFlags.SetProperty, null, DataTarget, new[] { value });
+    }
 }

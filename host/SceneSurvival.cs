@@ -44,7 +44,9 @@ public static partial class Scenes
         Interactor(Df<dfSprite>("food_shelf", bunker), control, null, Act(Type.REPORT_FOOD, "srv_report_food", "srv_report_food_amount"));
         Interactor(Df<dfSprite>("water_shelf", bunker), control, null, Act(Type.REPORT_WATER, "srv_report_water", "srv_report_water_amount"));
         dfSprite radio = (dfSprite)bunker.Find("item_radio");
-        Interactor(radio, control, "srv_obj_radio", Act(Type.PLAY_RADIO, "RadioStatic")).Bound(radio);
+        // Static, or a broadcast: (clip, on days that are a multiple of this, on this click of the day).
+        SurvivalInteraction broadcasts = Act(Type.PLAY_RADIO, "RadioStatic", "RadioBroadcast1", "2", "1", "RadioBroadcast2", "3", "2", "RadioBroadcast3", "4", "3");
+        Interactor(radio, control, "srv_obj_radio", broadcasts).Bound(radio);
         dfSprite fan = Df<dfSprite>("fan", bunker);
         dfTweenPlayableBase spin = fan.gameObject.AddComponent<dfTweenPlayableBase>();
         Kit.Set(gui, "_fanCycle", spin);

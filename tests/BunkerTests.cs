@@ -66,31 +66,22 @@ public class BunkerTests : GameTest
     }
 
     [Fact]
-    public void PlayRadio_TriplesByDayAndClickAndTheBitFieldAchievement()
+    public void PlayRadio_BroadcastsByDayAndClickAndHearingAllUnlocksTheAchievement()
     {
         Bunker();
-        Kit.Set(Act("item_radio"), "_parameters", new[] { "RadioStatic", "JingleArmy", "2", "1", "JinglePeople", "3", "2" });
-        PlayerProfile profile = Settings.Data.PlayerProfile;
-        Run("click item_radio");
-        Assert.Equal(1, Plays("RadioStatic"));
-        Control.Data.DaysSurvived = 2;
-        Play(3f);
-        Run("click item_radio");
-        Assert.Equal(1, Plays("JingleArmy"));
-        Assert.Equal(1, profile.GetRecord<int>("Pankrowa"));
-        Control.Data.DaysSurvived = 6;
-        Play(6f);
-        Run("click item_radio");
-        Assert.Equal(2, Plays("JingleArmy"));
-        Assert.False(profile.IsAchievementUnlocked("ACH_PAN_KROWA"));
-        Play(6f);
-        Run("click item_radio");
-        Assert.Equal(1, Plays("JinglePeople"));
-        Assert.Equal(11, profile.GetRecord<int>("Pankrowa"));
-        Assert.True(profile.IsAchievementUnlocked("ACH_PAN_KROWA"));
-        Play(6f);
-        Run("click item_radio");
-        Assert.Equal(2, Plays("RadioStatic"));
+        for (int day = 1; day <= 4; day++)
+        {
+            for (int click = 1; click <= 3; click++)
+            {
+                Run("click item_radio");
+                Play(6f);
+            }
+            Run("click NextDay");
+            Play(6f);
+        }
+        Assert.Equal((8, 2, 1, 1), (Plays("RadioStatic"), Plays("RadioBroadcast1"), Plays("RadioBroadcast2"), Plays("RadioBroadcast3")));
+        Assert.Equal(111, Settings.Data.PlayerProfile.GetRecord<int>("Pankrowa"));
+        Assert.Contains("[achievement] ACH_PAN_KROWA unlocked\n[sound] play RadioBroadcast3", Output.ToString());
     }
 
     [Fact]

@@ -110,13 +110,16 @@ public class SurvivalControl : MonoBehaviour, IDestroyable
         }
     }
 
-    // Day 1: dad and as many of the others as the session collected, its supplies and random items.
+    // Day 1: dad and as many of the others as the session collected, its supplies and its items: those
+    // carried to the shelter by name, the rest at random.
     private void StartGame(GameSessionData session)
     {
         _eventManager = new EventManager();
         List<string> others = new List<string> { "mom", "son", "daughter" };
         List<string> inside = new List<string> { "dad" };
-        for (int i = 0; i < session.FamilyMembersCollected && others.Count > 0; i++)
+        inside.AddRange(session.ShelteredNames.FindAll(others.Contains));
+        others.RemoveAll(inside.Contains);
+        for (int i = inside.Count - 1; i < session.FamilyMembersCollected && others.Count > 0; i++)
         {
             int k = Random.Range(0, others.Count);
             inside.Add(others[k]);
@@ -132,7 +135,9 @@ public class SurvivalControl : MonoBehaviour, IDestroyable
         _rationManager.Food = session.FoodCollected;
         _rationManager.Water = session.WaterCollected;
         List<string> pool = _itemManager.ItemNames.FindAll(n => n != "food" && n != "water");
-        for (int i = 0; i < session.ItemsCollected && pool.Count > 0; i++)
+        List<string> carried = session.ShelteredNames.FindAll(pool.Contains);
+        carried.ForEach(n => _data.AddAvailableItem(n, 1));
+        for (int i = carried.Count; i < session.ItemsCollected && pool.Count > 0; i++)
         {
             int k = Random.Range(0, pool.Count);
             _data.AddAvailableItem(pool[k], 1);
@@ -441,6 +446,10 @@ public class SurvivalControl : MonoBehaviour, IDestroyable
         profile.AddRecord("SurvivalCount", 1);
         profile.AddRecord(conclusion.ControlCharsAlive ? "SurvivedSurvival" : "PerishedSurvival", 1);
         profile.AddRecord("LongestSurvival", Mathf.Max(0, _data.DaysSurvived - profile.GetRecord<int>("LongestSurvival")));
+        if (conclusion.GoalAchieved && GameSessionData.Instance.Setup.GameType == EGameType.CHALLENGE_SURVIVAL)
+        {
+            profile.CompleteChallenge(GameSessionData.Instance.Setup, _data.DaysSurvived);
+        }
 
         File.Delete(SavePath);
         _survivalGUI.ShowEnd();

@@ -15,10 +15,10 @@ public class SurvivalTests : GameTest
     static ConclusionData Conclusion => GameSessionData.Instance.Conclusion;
 
     // As the menu starts a survival game; family 3 brings everyone in.
-    void Start(int items, int food = 2, int water = 2)
+    void Start(int items, int food = 2, int water = 2, EGameType type = EGameType.SURVIVAL)
     {
         GameSessionData session = GameSessionData.Instance;
-        session.Setup = GameSetup.LoadGameSetup(EGameType.SURVIVAL)[0];
+        session.Setup = GameSetup.LoadGameSetup(type)[0];
         session.Difficulty = EGameDifficulty.NORMAL;
         session.SetSurvivalData(true, true, items, 3, water, food);
         session.CustomEventsPath = "Events/Custom";
@@ -204,6 +204,16 @@ public class SurvivalTests : GameTest
         Assert.Equal(1, Record("SurvivedSurvival"));
         Play(4);
         Assert.Equal("YOU SURVIVED UNTIL RESCUE.", Find<Wrapped>("EndingText").text);
+    }
+
+    [Fact]
+    public void AWonSurvivalChallengeIsRecordedWithItsDays()
+    {
+        Start(items: 14, food: 20, water: 20, type: EGameType.CHALLENGE_SURVIVAL);
+        NextDayUntil(e => e.Name == "Radio");
+        Run("click ButtonYes", "click NextDay");
+        Settings.Data.PlayerProfile.GetChallengeCompletionData(GameSessionData.Instance.Setup.name, out float days, out DateTime date);
+        Assert.Equal((C.Data.DaysSurvived, DateTime.Today), ((int)days, date.Date));
     }
 
     [Fact]

@@ -189,8 +189,9 @@ public class SurvivalControl : MonoBehaviour, IDestroyable
                 conclusion.YesCount += _decision > 0 ? 1 : 0;
                 conclusion.NoCount += _decision < 0 ? 1 : 0;
             }
-            else if (ev.GetItems().Count > 0)
+            else if (ev.GetItems().Count > 0 || ev.FailEffects.Count > 0)
             {
+                // An event with no decision fails unless an item averts its fail effects, also when the family owns none of those it offers.
                 success = itemUsed != null;
             }
             _eventManager.ExecuteEvent(ev, _data.DaysSurvived, success, true, false, itemUsed);

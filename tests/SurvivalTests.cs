@@ -287,7 +287,7 @@ public class SurvivalTests : GameTest
     }
 
     [Fact]
-    public void ItemDecisionsFailOrDamageTheItemUsedAndARepelledRaidCounts()
+    public void ItemDecisionsFailOrDamageTheItemUsedAndOnlyARepelledRaidCounts()
     {
         Start(items: 14, food: 20, water: 20);
         NextDayUntil(e => e.Name == "Spiders");
@@ -303,6 +303,15 @@ public class SurvivalTests : GameTest
         Assert.False(C.Data.IsAvailable("rifle"));
         Assert.Contains("rifle", (List<string>)Field(C.Data, "_damagedItems"));
         Assert.Contains(C.TheEventManager.Stories, s => s.Text == "We fought off the raiders.");
+        Assert.Equal(1, Conclusion.TimesDefendedBunker);
+
+        // With no rifle, axe or padlock left nothing is offered, and the raiders rob.
+        C.Data.UseAvailableItem("axe", true);
+        C.Data.UseAvailableItem("padlock", true);
+        NextDayUntil(e => e.Name == "Raiders");
+        Run("click NextDay");
+        Assert.Contains("The raiders broke in and took something.", Journal);
+        Assert.Contains(C.TheEventManager.Stories, s => s.Text == "Raiders robbed us.");
         Assert.Equal(1, Conclusion.TimesDefendedBunker);
     }
 

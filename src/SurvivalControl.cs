@@ -222,10 +222,10 @@ public class SurvivalControl : MonoBehaviour, IDestroyable
             c.Update(_data.DaysSurvived, _characterManager, ref back);
             if (back)
             {
-                // The pieces in the shelter now that were not there before: the packed ones and the finds.
-                List<string> before = new List<string>(_data.AvailableItems);
+                // Every piece the return adds to the shelter: the packed ones and the finds.
+                int added = _data.ItemsAdded;
                 c.ComeBackFromExpedition();
-                conclusion.ItemsBroughtBack += _data.AvailableItems.FindAll(n => !before.Remove(n)).Count;
+                conclusion.ItemsBroughtBack += _data.ItemsAdded - added;
             }
         }
         foreach (Character dead in family.FindAll(c => c.Dead && c.DeadChanged))

@@ -19,6 +19,9 @@ public class SurvivalData : ISaveable
 
     public int DaysSurvived { get; set; }
 
+    /// <summary>The pieces added to the shelter since the game was loaded.</summary>
+    public int ItemsAdded { get; private set; }
+
     public List<string> AvailableItems
     {
         get { return _availableItems; }
@@ -39,6 +42,7 @@ public class SurvivalData : ISaveable
         for (int i = 0; i < count; i++)
         {
             _availableItems.Add(itemName);
+            ItemsAdded++;
         }
         ShowItem(itemName);
     }

@@ -346,6 +346,26 @@ public class SurvivalTests : GameTest
     }
 
     [Fact]
+    public void AnItemBroughtBackCountsWhenRaidersEmptyTheShelterThatNight()
+    {
+        Start(items: 14, food: 20, water: 20);
+        NextDayUntil(e => e.ForceExpedition);
+        Run("click PackGasmask", "click SendDad");
+        C.Data.AddAvailableItem("gasmask", 1);
+        C.Data.UseAvailableItem("padlock", true);
+        C.TheEventManager.Events.RemoveAll(e => e.Name == "ExpFind" || e.Name == "ExpBandits");
+        C.Data.DaysSurvived = 8;
+        Run("click NextDay");
+        for (int i = 0; i < 5 && Ch("dad").AwayOnExpedition; i++)
+        {
+            Run("click NextDay");
+        }
+        Assert.Contains("Raiders broke in during the expedition and took everything!", Journal);
+        Assert.Equal(new[] { "gasmask" }, C.Data.AvailableItems);
+        Assert.Equal(1, Conclusion.ItemsBroughtBack);
+    }
+
+    [Fact]
     public void SendingOutTheLastOneInTheShelterEndsInAbsence()
     {
         Start(items: 0);

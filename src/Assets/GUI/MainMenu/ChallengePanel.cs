@@ -22,6 +22,7 @@ namespace Assets.GUI.MainMenu
         private List<GameSetup> _challenges = new List<GameSetup>();
         private int _challengeFirstSlotIndex;
         private int _challengeLastSlotIndex;
+        private EChallengeSort _challengeSort;
 
         private const string CHALLENGE_RECORD_DATE_STR = "{0}";
         private const string CHALLENGE_RECORD_TIME_STR = "{0} {1}";
@@ -341,6 +342,7 @@ namespace Assets.GUI.MainMenu
                 challenges = _challenges;
             }
 
+            _challengeSort = sort;
             this.OrderChallenges(challenges, sort);
 
             int _currentChallengeIndex = _challengeFirstSlotIndex;
@@ -505,7 +507,7 @@ namespace Assets.GUI.MainMenu
                 var remainingChallenges = 0;
                 for(var i = _challengeLastSlotIndex; i < _challenges.Count; ++i)
                 {
-                    if(_challenges[i].Enabled)
+                    if(IsListed(_challenges[i]))
                     {
                         remainingChallenges++;
                     }
@@ -515,20 +517,39 @@ namespace Assets.GUI.MainMenu
             }
         }
 
+        /// <summary>
+        /// Whether PopulateChallenges lists the challenge under the current sort.
+        /// </summary>
+        private bool IsListed(GameSetup challenge)
+        {
+            return challenge && challenge.Enabled && challenge.Version <= Settings.VersionId &&
+                (_challengeSort != EChallengeSort.SCAVENGE || challenge.GameType == EGameType.CHALLENGE_SCAVENGE) &&
+                (_challengeSort != EChallengeSort.SURVIVAL || challenge.GameType == EGameType.CHALLENGE_SURVIVAL);
+        }
+
         public void PrevChallenges()
         {
-            _challengeFirstSlotIndex -= CHALLENGE_SLOT_COUNT;
+            // The previous page starts just after the thirteenth listed challenge before this page.
+            var listed = 0;
+            while(_challengeFirstSlotIndex > 0)
+            {
+                if(IsListed(_challenges[_challengeFirstSlotIndex - 1]) && ++listed > CHALLENGE_SLOT_COUNT)
+                {
+                    break;
+                }
+                _challengeFirstSlotIndex--;
+            }
             _challengeFirstSlotIndex = Mathf.Clamp(_challengeFirstSlotIndex, 0, _challenges.Count - 1);
 
-            PopulateChallenges(_challenges, EChallengeSort.NONE, _challengeFirstSlotIndex, CHALLENGE_SLOT_COUNT);
+            PopulateChallenges(_challenges, _challengeSort, _challengeFirstSlotIndex, CHALLENGE_SLOT_COUNT);
         }
 
         public void NextChallenges()
         {
-            _challengeFirstSlotIndex += CHALLENGE_SLOT_COUNT;
+            _challengeFirstSlotIndex = _challengeLastSlotIndex;
             _challengeFirstSlotIndex = Mathf.Clamp(_challengeFirstSlotIndex, 0, _challenges.Count - 1);
 
-            PopulateChallenges(_challenges, EChallengeSort.NONE, _challengeFirstSlotIndex, CHALLENGE_SLOT_COUNT);
+            PopulateChallenges(_challenges, _challengeSort, _challengeFirstSlotIndex, CHALLENGE_SLOT_COUNT);
         }
 
         public override MenuControl.EMenuCurrentView BackView

@@ -865,7 +865,7 @@ private void LoadAchievements()
 		}
 
 		_difficultyPanel.DifficultyDataPanelScavengeChallenge.SetChallenge(items, string.Format(Settings.Data.LocalizationManager.GetValue(cha_reward),
-			Settings.Data.LocalizationManager.GetValue(unlocks[0].Name).ToUpper()), targets);
+			unlocks != null && unlocks.Length > 0 ? Settings.Data.LocalizationManager.GetValue(unlocks[0].Name).ToUpper() : string.Empty), targets);
 	}
 
 	public void SetGameDifficulty(EGameDifficulty difficulty)

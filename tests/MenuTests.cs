@@ -248,6 +248,10 @@ public class MenuTests : GameTest
             .Where(Active).Select(n => Find<Image>(n).sprite.name));
         Assert.Equal("Reward: BOW", Text("ScavengeChallengeDataReward"));
         Assert.Equal("icon_mom", Find<Image>("ScavengeChallengeDataRewardIcon1").sprite.name);
+
+        GameSessionData.Instance.Setup.RewardId = "no_such_unlock";
+        Go("key Escape", "click Challenge1");
+        Assert.Equal("Reward: ", Text("ScavengeChallengeDataReward"));
     }
 
     [Fact]
@@ -265,15 +269,20 @@ public class MenuTests : GameTest
         Assert.False(Active("PrevPage"));
 
         Go("click NextPage");
-        Assert.Contains("Thirst", Slots);
-        Assert.Contains("Woodcutter", Slots);
-        Assert.DoesNotContain("Coming Soon", Slots);
-        Assert.Equal("", Slots[11]);
+        Assert.Equal(new[] { "Thirst", "Woodcutter", "", "", "", "", "", "", "", "", "", "" }, Slots);
         Assert.False(Find<Button>("Challenge12").interactable);
         Assert.False(Active("NextPage"));
         Go("click PrevPage");
         Assert.Equal("Dry Spell", Slots[0]);
         Assert.True(Active("NextPage"));
+        Assert.False(Active("PrevPage"));
+
+        // Only challenges newer than this version follow the page: nothing more to list.
+        var challenges = (List<GameSetup>)Field(Find<ChallengePanel>("ChallengePanel"), "_challenges");
+        challenges.FindAll(c => c.name == "cha_thirst" || c.name == "cha_woodcutter").ForEach(c => c.Version = 2);
+        Go("click SortAlphabetical");
+        Assert.Equal("Soup Run", Slots[11]);
+        Assert.False(Active("NextPage"));
     }
 
     [Fact]
@@ -294,6 +303,13 @@ public class MenuTests : GameTest
         Assert.False(Find<Button>("Challenge9").interactable);
         Go("click SortSurvival");
         Assert.Equal(new[] { "Dry Spell", "Empty Pantry", "Family Matters", "Lonely Dad", "Long Haul", "Sick Bay", "" }, Slots.Take(7));
+
+        // Paging keeps the filter: back from the newest's second page, scavenge challenges only.
+        Go("click SortNewest", "click NextPage", "click SortScavenge");
+        Assert.Equal(new[] { "Thirst", "Woodcutter", "" }, Slots.Take(3));
+        Go("click PrevPage");
+        Assert.Equal(new[] { "Explorer", "First Aid", "Full Pack", "Lost and Found", "Radio Days", "Soup Run", "Thirst", "Woodcutter",
+            "", "", "", "" }, Slots);
     }
 
     [Fact]

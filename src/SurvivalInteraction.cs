@@ -238,8 +238,10 @@ public class SurvivalInteraction
         {
             TextEntry data = interaction.TextData.GetRandomText();
             string result = Settings.Data.LocalizationManager.GetValue(data.Text);
-            // Draws again when the text repeats, so two runs in a row never show the same line.
-            if (result == interaction.LastResult)
+            // Draws again when the text repeats and another line exists, so two runs in a row show
+            // the same line only when the collection has no other.
+            if (result == interaction.LastResult &&
+                interaction.TextData.Entries.Exists(e => Settings.Data.LocalizationManager.GetValue(e.Text) != result))
             {
                 return GetRandomText(interaction);
             }
@@ -272,7 +274,7 @@ public class SurvivalInteraction
             Character character = SurvivalControl.TheCharacterManager.GetCharacter(parameters[0]);
             // The sound plays only when ChangeHat reports success. The second parameter is
             // optional.
-            if (character.ChangeHat(null))
+            if (character != null && character.ChangeHat(null))
             {
                 if (parameters.Length == 2)
                 {

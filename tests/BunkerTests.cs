@@ -63,6 +63,12 @@ public class BunkerTests : GameTest
         Run("click wall");
         Assert.Equal(third, Tip(2));
         Assert.Equal(3, thought.TimesRan);
+
+        TextCollection one = ScriptableObject.CreateInstance<TextCollection>();
+        one.Entries.Add(new TextEntry { Text = "One thought." });
+        Kit.Set(Kit.Set(Kit.Set(thought, "_textData", one), "_runLimit", 5), "_dayRunLimit", 5);
+        Run("click wall", "click wall");
+        Assert.Equal(("One thought.", 5), (Tip(2), thought.TimesRan));
     }
 
     [Fact]

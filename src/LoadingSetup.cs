@@ -60,6 +60,7 @@ public class LoadingSetup : MonoBehaviour {
     
 
     private void OnDestroy() {
+        Loader.OnLoadDone -= End;
         StopAllCoroutines();
     }
     

@@ -105,5 +105,14 @@ public class StartTests : GameTest
         Play(2f);
         Assert.Equal("main_menu", Scene);
         Assert.Equal(1, ends);
+
+        Loader.GoToLoading();
+        Run("frames 1");
+        while (Assets.Scripts.GUI.CircleFader.IsActive) Run("frames 1");
+        LoadingSetup gone = Find<LoadingSetup>("LoadingSetup");
+        gone.OnEnd += () => ends++;
+        Object.Destroy(gone);
+        Play(2f);
+        Assert.Equal(("main_menu", 1), (Scene, ends));
     }
 }

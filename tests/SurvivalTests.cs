@@ -293,6 +293,7 @@ public class SurvivalTests : GameTest
         NextDayUntil(e => e.Name == "Spiders");
         Run("click NextDay");
         Assert.Contains("A spider bit one of us.", Journal);
+        Assert.Equal(Journal.Split("<x>").Length, Journal.Split("</x>").Length);
         Assert.Contains(C.TheCharacterManager.Characters, c => c.Hurt);
 
         NextDayUntil(e => e.Name == "Raiders");

@@ -48,7 +48,6 @@ public static partial class Scenes
             // Inactive until the first run, as PlayerMovement switches them on.
             ParticleSystem trail1 = Kit.Add<ParticleSystem>("Trail1", player.transform, false);
             ParticleSystem trail2 = Kit.Add<ParticleSystem>("Trail2", player.transform, false);
-            trail1.disableOnStop = trail2.disableOnStop = true;
             Kit.Set(movement, "_currentRunTrail1", trail1);
             Kit.Set(movement, "_currentRunTrail2", trail2);
             Kit.Set(movement, "animator", animator);

@@ -366,7 +366,7 @@ public class Character : ISaveable
 	public bool IgnoreNextStatusUpdate
 	{
 		get { return _ignoreNextStatusUpdate; }
-		set { _ignoreNextStatusUpdate = true; }
+		set { _ignoreNextStatusUpdate = value; }
 	}
 
 	public int Sanity
@@ -1577,7 +1577,7 @@ public class Character : ISaveable
 					matchcolor += 5;
 				} else if (_progressIndex > parts[i].ProgressIndex)
 				{
-					matchcolor += _progressIndex - (_progressIndex - parts[i].ProgressIndex);
+					matchcolor += 5 - (_progressIndex - parts[i].ProgressIndex);
 				} else {
 					matchcolor -= 5;
 				}

@@ -180,14 +180,15 @@ public class PauseMenuControl : MonoBehaviour
     {
         if (!_exit)
         {
-            if (_inputManager)
-            {
-                _inputManager.enabled = false;
-            }
             // Unpausing here puts Time.timeScale back to 1 before the fade starts.
             if (_paused)
             {
                 HandlePause();
+            }
+            // Disabled after the unpause, which enables it again.
+            if (_inputManager)
+            {
+                _inputManager.enabled = false;
             }
             if (GameFlow)
             {

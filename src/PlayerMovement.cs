@@ -290,7 +290,8 @@ public class PlayerMovement : MonoBehaviour
 
     private bool IsSmokeTrailActive()
     {
-        return _currentRunTrail1GameObject.activeSelf || _currentRunTrail2GameObject.activeSelf;
+        return (_currentRunTrail1GameObject.activeSelf && _currentRunTrail1.enableEmission) ||
+            (_currentRunTrail2GameObject.activeSelf && _currentRunTrail2.enableEmission);
     }
 
     private void ActivateSmokeTrail(bool activate)

@@ -11,7 +11,7 @@ public class RotateElemet : MonoBehaviour
         Rigidbody = GetComponent<Rigidbody>();
         Rigidbody.freezeRotation = false;
         // Torque is applied once at start; later spin depends on the body's drag.
-        Rigidbody.AddTorque(Speed, ForceMode.Force);
+        Rigidbody.AddTorque(Speed, ForceMode.VelocityChange);
     }
 
     void FixedUpdate()

@@ -168,6 +168,7 @@ public class SurvivalInteractor : MonoBehaviour
                                 return true;
                             }
                         }
+                        return false;
                     }
                     else
                     {

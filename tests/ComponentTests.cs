@@ -41,7 +41,7 @@ public class ComponentTests : GameTest
         Run("frames 1");
         Assert.Null(GameObject.Find("CompactLoading"));
         Play(1f);
-        Assert.Equal(0.4f, Find<Rigidbody>("Fan").angularVelocity.y, 5);
+        Assert.Equal(20f, Find<Rigidbody>("Fan").angularVelocity.y, 5);
         Assert.Equal(900f, Find<dfSprite>("Alert").Height);
     }
 

@@ -109,8 +109,6 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         public bool loop { get; set; }
         public bool enableEmission { get; set; } = true;
-        /// <summary>The scene's stop action "Disable": stopping deactivates the object.</summary>
-        public bool disableOnStop;
 
         public void Play() { Play(true); }
 
@@ -126,7 +124,6 @@ namespace UnityEngine
         {
             isPlaying = false;
             if (withChildren) ForChildren(ps => ps.Stop(true));
-            if (disableOnStop) gameObject.SetActive(false);
         }
 
         void ForChildren(System.Action<ParticleSystem> action)

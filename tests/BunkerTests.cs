@@ -22,7 +22,7 @@ public class BunkerTests : GameTest
     }
 
     [Fact]
-    public void J17_ClickRunsInteractionsAndShowsTooltip()
+    public void Interactions_ClickRunsThemAndShowsTooltip()
     {
         Bunker();
         Run("click food_shelf");
@@ -173,7 +173,7 @@ public class BunkerTests : GameTest
     }
 
     [Fact]
-    public void J18_LooksMatchTheStateAndHatsChangeOnDoubleClick()
+    public void Looks_MatchTheStateAndHatsChangeOnDoubleClick()
     {
         Bunker();
         Assert.Equal(new[] { "body", "head", "hair", "hat" }, Shown("dad"));

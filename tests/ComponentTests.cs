@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Assets.GUI;
 using Assets.Scripts;
 using Assets.Scripts.Controllers.Common;
 using Assets.Scripts.GUI;

@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J3–J9: the main menu, from the host's main_menu scene.</summary>
+/// <summary>The main menu, from the host's main_menu scene.</summary>
 public class MenuTests : GameTest
 {
     const string Completed = "{\"Challenges\":[{\"Name\":\"cha_explorer\",\"Data\":42.5,\"Timestamp\":\"2024-03-05T10:00:00\"},"

@@ -13,7 +13,7 @@ public class ScavengeTests : GameTest
     static PlayerInventory Bag => Find<PlayerInventory>("Player");
     static ShelterInventory Shelter => Find<ShelterInventory>("Shelter");
     static string[] Slots => new[] { Bag._item1, Bag._item2, Bag._item3, Bag._item4 };
-    static float Shown(string name) => GameObject.Find(name).transform.localScale.x;
+    static float Scale(string name) => GameObject.Find(name).transform.localScale.x;
     static string SceneName => SceneManager.GetActiveScene().name;
     static double X(Component c) => Math.Round(c.transform.localPosition.x);
     string[] SlotsShown() => Show().Where(l => l.StartsWith("Slot")).ToArray();
@@ -26,7 +26,7 @@ public class ScavengeTests : GameTest
     }
 
     [Fact]
-    public void J10_JoystickMovesRotationTurnsRunningSpeedsUpWithSmoke()
+    public void Movement_JoystickMovesRotationTurnsRunningSpeedsUpWithSmoke()
     {
         Level();
         ParticleSystem trail = (ParticleSystem)Field(Find<PlayerMovement>("Player"), "_currentRunTrail2");
@@ -100,7 +100,7 @@ public class ScavengeTests : GameTest
     }
 
     [Fact]
-    public void J11_GrabFillsSlotsCollectListAndDropToShelter()
+    public void Grab_FillsSlotsCollectListAndDropToShelter()
     {
         Level(EGameType.CHALLENGE_SCAVENGE);
         CollectGUI collect = Find<CollectGUI>("CollectGUI");
@@ -113,7 +113,7 @@ public class ScavengeTests : GameTest
         Play(2);
         Assert.Equal(new[] { "Slot1: [icon_soup]", "Slot2: [icon_radio]", "Slot3: [icon_slot_blocked]", "Slot4: [icon_slot_free]" }, SlotsShown());
         Assert.Null(GameObject.Find("Soup1"));
-        Assert.Equal(0f, Shown("icon_radio"));
+        Assert.Equal(0f, Scale("icon_radio"));
         Assert.Equal(("icon_medkit", 0.0), (collect[0].name, X(collect[0])));
         Assert.Null(collect[1]);
 
@@ -143,14 +143,14 @@ public class ScavengeTests : GameTest
         Play(1);
         Assert.Equal(new[] { "icon_radio", "icon_radio", "icon_axe", "icon_axe" }, Slots);
         Assert.Equal(new[] { 1f, 0.6f, 1f, 0.6f }, new[] { bag._item1Opacity, bag._item2Opacity, bag._item3Opacity, bag._item4Opacity });
-        Assert.Equal((0, 0f), (full, Shown("FullLabel")));
+        Assert.Equal((0, 0f), (full, Scale("FullLabel")));
 
         Play(0.6f);
         Assert.Equal(1, full);
-        Assert.True(Shown("FullLabel") > 0.5f);
-        Assert.Equal(0f, Shown("NoRoomLabel"));
+        Assert.True(Scale("FullLabel") > 0.5f);
+        Assert.Equal(0f, Scale("NoRoomLabel"));
         Play(0.5f);
-        Assert.True(Shown("NoRoomLabel") > 0.5f);
+        Assert.True(Scale("NoRoomLabel") > 0.5f);
         Play(3);
         Assert.Equal(1, full);
 
@@ -185,7 +185,7 @@ public class ScavengeTests : GameTest
     }
 
     [Fact]
-    public void J12_HoldingFillsRingAndRestartsLevel()
+    public void RadialButton_HoldingFillsRingAndRestartsLevel()
     {
         Level();
         Image ring = Find<Image>("RestartRing");
@@ -222,7 +222,7 @@ public class ScavengeTests : GameTest
     }
 
     [Fact]
-    public void J13_EscapePausesAndResumeButtonResumes()
+    public void Pause_EscapePausesAndResumeButtonResumes()
     {
         Level();
         dfInputManager input = Find<dfInputManager>("HUD");
@@ -231,7 +231,7 @@ public class ScavengeTests : GameTest
         Assert.Contains("PauseTitle: Paused", Output.ToString());
         Run("click ResumeButton");
         Assert.Equal((1f, true, false), (Time.timeScale, input.enabled, (bool)Field(SoundManager.Instance, "_paused")));
-        Assert.Equal(0f, Shown("PauseGUI"));
+        Assert.Equal(0f, Scale("PauseGUI"));
         Run("click PauseButton");
         Assert.Equal(0f, Time.timeScale);
     }

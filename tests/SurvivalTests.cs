@@ -8,8 +8,8 @@ using Xunit;
 
 public class SurvivalTests : GameTest
 {
-    static SurvivalControl C => Find<SurvivalControl>("SurvivalControl");
-    static Character Ch(string name) => C.TheCharacterManager.GetCharacter(name);
+    static SurvivalControl Control => Find<SurvivalControl>("SurvivalControl");
+    static Character Who(string name) => Control.TheCharacterManager.GetCharacter(name);
     static string Journal => Find<dfRichTextLabel>("StatusText").Text;
     static int Record(string key) => Settings.Data.PlayerProfile.GetRecord<int>(key);
     static ConclusionData Conclusion => GameSessionData.Instance.Conclusion;
@@ -28,7 +28,7 @@ public class SurvivalTests : GameTest
     // Days pass, everyone in the shelter fed and watered while supplies last, until the day of the event wanted.
     void NextDayUntil(Func<SurvivalEvent, bool> wanted)
     {
-        for (int i = 0; i < 12 && !(C.TheEventManager.CurrentEvent is SurvivalEvent e && wanted(e)); i++)
+        for (int i = 0; i < 12 && !(Control.TheEventManager.CurrentEvent is SurvivalEvent e && wanted(e)); i++)
         {
             foreach (string name in new[] { "Dad", "Mom", "Son", "Daughter" })
             {
@@ -36,7 +36,7 @@ public class SurvivalTests : GameTest
             }
             Run("click NextDay");
         }
-        Assert.True(wanted(C.TheEventManager.CurrentEvent));
+        Assert.True(wanted(Control.TheEventManager.CurrentEvent));
     }
 
     [Fact]
@@ -44,8 +44,8 @@ public class SurvivalTests : GameTest
     {
         Start(items: 0);
         int ends = 0, starts = 0;
-        C.OnDayEndBegin += () => ends++;
-        C.OnDayStart += () => starts++;
+        Control.OnDayEndBegin += () => ends++;
+        Control.OnDayStart += () => starts++;
         Assert.Equal("Day 1", Find<dfLabel>("DayTitle").Text);
         Assert.Contains("We made it to the shelter.", Journal);
 
@@ -59,22 +59,22 @@ public class SurvivalTests : GameTest
         Assert.Equal(("Day 2", "Day 2"), (Find<dfLabel>("DayTitle").Text, Find<Wrapped>("DayTimer").text));
         Assert.Equal((1, 1), (ends, starts));
         Assert.EndsWith("[sound] play DayEnd\n[sound] play DayStart\n", Output.ToString().Replace("\r", ""));
-        Assert.Equal((1.75f, 1.5f), (C.TheRationManager.Food, C.TheRationManager.Water));
-        Assert.Equal((0, 0, 1, 0, 1, 1), (Ch("dad").DaysSinceFood, Ch("dad").DaysSinceWater, Ch("mom").DaysSinceFood,
-            Ch("mom").DaysSinceWater, Ch("son").DaysSinceFood, Ch("son").DaysSinceWater));
+        Assert.Equal((1.75f, 1.5f), (Control.TheRationManager.Food, Control.TheRationManager.Water));
+        Assert.Equal((0, 0, 1, 0, 1, 1), (Who("dad").DaysSinceFood, Who("dad").DaysSinceWater, Who("mom").DaysSinceFood,
+            Who("mom").DaysSinceWater, Who("son").DaysSinceFood, Who("son").DaysSinceWater));
         Assert.Equal((1, 2), (Conclusion.FoodConsumed, Conclusion.WaterConsumed));
         Assert.False(Find<dfSprite>("FoodDadMark").IsVisible);
 
         Run("click NextDay");
-        Assert.Equal((100, 90), (Ch("dad").Hunger, Ch("son").Hunger));
+        Assert.Equal((100, 90), (Who("dad").Hunger, Who("son").Hunger));
         Run("click NextDay");
         Assert.Contains("Son is thirsty.", Journal);
         Assert.DoesNotContain("Dad is thirsty.", Journal);
 
-        C.TheCharacterManager.Characters.ForEach(c => c.Hunger = 20);
+        Control.TheCharacterManager.Characters.ForEach(c => c.Hunger = 20);
         Run("click NextDay");
         dfRichTextLabel page = Find<dfRichTextLabel>("StatusText");
-        Assert.Equal((2, 0f), (C.TheSurvivalGUI.StatusPages, page.ScrollPosition.y));
+        Assert.Equal((2, 0f), (Control.TheSurvivalGUI.StatusPages, page.ScrollPosition.y));
         Run("click FlipPage");
         Assert.Equal(192f, page.ScrollPosition.y);
         Run("click FlipPage");
@@ -85,25 +85,25 @@ public class SurvivalTests : GameTest
     public void DeathsByThirstHungerSicknessAndWoundsEndTheGame()
     {
         Start(items: 0);
-        Ch("dad").DaysSinceWater = 6;
-        Ch("mom").DaysSinceFood = 5;
-        Ch("mom").Hunger = 0;
-        Ch("mom").Health = 0;
-        Ch("mom").DaysSinceWater = 6;
-        Ch("son").Sick = true;
-        Ch("son").Health = 1;
-        Ch("daughter").Hurt = true;
-        Ch("daughter").Health = 1;
-        Ch("daughter").SickLevel = 0;
+        Who("dad").DaysSinceWater = 6;
+        Who("mom").DaysSinceFood = 5;
+        Who("mom").Hunger = 0;
+        Who("mom").Health = 0;
+        Who("mom").DaysSinceWater = 6;
+        Who("son").Sick = true;
+        Who("son").Health = 1;
+        Who("daughter").Hurt = true;
+        Who("daughter").Health = 1;
+        Who("daughter").SickLevel = 0;
 
         Run("click NextDay");
         Assert.Contains("Dad died of thirst.", Journal);
         Assert.Contains("Mom starved to death.", Journal);
-        Assert.Equal((EDeathReason.THIRST, EDeathReason.HUNGER), (Ch("dad").DeathReason, Ch("mom").DeathReason));
-        Assert.Contains(C.TheEventManager.Stories, s => s.Text == "Dad died.");
-        Assert.Equal((0, 0), (Ch("son").Health, Ch("daughter").Health));
+        Assert.Equal((EDeathReason.THIRST, EDeathReason.HUNGER), (Who("dad").DeathReason, Who("mom").DeathReason));
+        Assert.Contains(Control.TheEventManager.Stories, s => s.Text == "Dad died.");
+        Assert.Equal((0, 0), (Who("son").Health, Who("daughter").Health));
         Run("click NextDay", "click NextDay");
-        Assert.False(Ch("son").Dead || Ch("daughter").Dead);
+        Assert.False(Who("son").Dead || Who("daughter").Dead);
         Run("click NextDay");
         Assert.Contains("Son died of sickness.", Journal);
         Assert.Contains("Daughter died of wounds.", Journal);
@@ -119,13 +119,13 @@ public class SurvivalTests : GameTest
     public void HungerAndThirstLevelsInTheJournal()
     {
         Start(items: 0);
-        (string name, int hunger, int water)[] family = { ("dad", 20, 2), ("mom", 21, 4), ("son", 70, 3), ("daughter", 69, 1) };
-        foreach (var (name, hunger, water) in family)
+        (string name, int hunger, int daysSinceWater)[] family = { ("dad", 20, 2), ("mom", 21, 4), ("son", 70, 3), ("daughter", 69, 1) };
+        foreach (var (name, hunger, daysSinceWater) in family)
         {
-            Ch(name).HungerLevel = 20;
-            Ch(name).Hunger = hunger;
-            Ch(name).DaysSinceFood = 1;
-            Ch(name).DaysSinceWater = water;
+            Who(name).HungerLevel = 20;
+            Who(name).Hunger = hunger;
+            Who(name).DaysSinceFood = 1;
+            Who(name).DaysSinceWater = daysSinceWater;
         }
         Run("click NextDay");
         foreach (string line in new[] { "Dad is starving!", "Dad is thirsty.", "Mom is hungry.", "Mom is dying of thirst!", "Son is thirsty.", "Daughter is hungry." })
@@ -144,23 +144,23 @@ public class SurvivalTests : GameTest
         Start(items: 0);
         foreach (string name in new[] { "dad", "mom" })
         {
-            Ch(name).Crazy = true;
-            Ch(name).Sanity = 0;
+            Who(name).Crazy = true;
+            Who(name).Sanity = 0;
         }
-        Kit.Set(Kit.Set(Ch("dad"), "_crazySabotageTimeout", 1), "_crazyDeathTimeout", 2);
-        Kit.Set(Kit.Set(Ch("mom"), "_crazyDeathTimeout", 1), "_lastExpeditionReturnDay", 1);
+        Kit.Set(Kit.Set(Who("dad"), "_crazySabotageTimeout", 1), "_crazyDeathTimeout", 2);
+        Kit.Set(Kit.Set(Who("mom"), "_crazyDeathTimeout", 1), "_lastExpeditionReturnDay", 1);
 
         Run("click NextDay");
         Assert.Contains("Dad went crazy and ate some food in secret.", Journal);
         Assert.Contains("src=\"minus\"", Journal);
-        Assert.Equal(1f, C.TheRationManager.Food);
-        Assert.False(Ch("dad").Dead || Ch("mom").Dead);
+        Assert.Equal(1f, Control.TheRationManager.Food);
+        Assert.False(Who("dad").Dead || Who("mom").Dead);
 
         Run("click NextDay");
         Assert.Contains("Dad went mad and ran off into the wasteland.", Journal);
-        Assert.Equal(EDeathReason.INSANITY, Ch("dad").DeathReason);
+        Assert.Equal(EDeathReason.INSANITY, Who("dad").DeathReason);
         Assert.False(Find<dfPanel>("dad").IsVisible);
-        Assert.True(Ch("mom").Dead);
+        Assert.True(Who("mom").Dead);
     }
 
     const string Plus = "<img color=\"white\" src=\"plus\" height=\"40\">", Minus = "<img color=\"white\" src=\"minus\" height=\"40\">";
@@ -172,14 +172,14 @@ public class SurvivalTests : GameTest
     {
         Start(items: 14);
         NextDayUntil(e => e.YesAndNoDecision);
-        SurvivalEvent rain = C.TheEventManager.CurrentEvent;
-        int day = C.Data.DaysSurvived;
-        float water = C.TheRationManager.Water;
-        Assert.Equal("It is raining. Should someone go out and collect rain water?", C.TheSurvivalGUI.CurrentEventText);
+        SurvivalEvent rain = Control.TheEventManager.CurrentEvent;
+        int day = Control.Data.DaysSurvived;
+        float water = Control.TheRationManager.Water;
+        Assert.Equal("It is raining. Should someone go out and collect rain water?", Control.TheSurvivalGUI.CurrentEventText);
         Run("click ButtonYes");
         Assert.Equal(1f, Find<dfButton>("ButtonYes").Opacity);
         Run("click NextDay");
-        Assert.Equal(water + 2, C.TheRationManager.Water);
+        Assert.Equal(water + 2, Control.TheRationManager.Water);
         Assert.Contains("We collected some rain water. <br><x>" + Supply(Plus, 2, "icon_bottle") + "  </x>", Journal);
         Assert.Equal((1, 0), (Conclusion.YesCount, Conclusion.NoCount));
         Assert.False(rain.CanOccurOnDay(day + 4));
@@ -190,8 +190,8 @@ public class SurvivalTests : GameTest
         Run("click NextDay");
         Assert.Contains("The bug spray drove them away.", Journal);
         Assert.Contains(Supply(Minus, 1, "icon_bugspray"), Journal);
-        Assert.False(C.Data.IsAvailable("bugspray"));
-        Assert.DoesNotContain(C.TheEventManager.Events, e => e.Name == "Spiders");
+        Assert.False(Control.Data.IsAvailable("bugspray"));
+        Assert.DoesNotContain(Control.TheEventManager.Events, e => e.Name == "Spiders");
     }
 
     [Fact]
@@ -213,7 +213,7 @@ public class SurvivalTests : GameTest
         NextDayUntil(e => e.Name == "Radio");
         Run("click ButtonYes", "click NextDay");
         Settings.Data.PlayerProfile.GetChallengeCompletionData(GameSessionData.Instance.Setup.name, out float days, out DateTime date);
-        Assert.Equal((C.Data.DaysSurvived, DateTime.Today), ((int)days, date.Date));
+        Assert.Equal((Control.Data.DaysSurvived, DateTime.Today), ((int)days, date.Date));
     }
 
     [Fact]
@@ -229,7 +229,7 @@ public class SurvivalTests : GameTest
         Assert.Equal("Dad starts alone in the bunker with no supplies.\nWin: be rescued while he lives.", Find<Wrapped>("ModeDescription").text);
         Run("click StartButton");
         Play(8);
-        Assert.Equal((1, 0f, 0f, 0), (C.Headcount, C.TheRationManager.Food, C.TheRationManager.Water, C.Data.AvailableItems.Count));
+        Assert.Equal((1, 0f, 0f, 0), (Control.Headcount, Control.TheRationManager.Food, Control.TheRationManager.Water, Control.Data.AvailableItems.Count));
     }
 
     static SurvivalEvent Event(string json)
@@ -245,23 +245,23 @@ public class SurvivalTests : GameTest
         Start(items: 0);
         SurvivalEvent ev = Event("{\"_canOccurFromDay\":2,\"_canOccurToDay\":9,\"_conditions\":[{\"_target\":\"radio\",\"_exclusive\":true},"
             + "{\"_type\":\"CHARACTER\",\"_state\":\"hurt\"},{\"_type\":\"CHARACTER\",\"_target\":\"mom\",\"_state\":\"sick\"}]}");
-        Ch("mom").Sick = true;
+        Who("mom").Sick = true;
         Assert.False(ev.Test(null, null, 2));
-        C.Data.AddAvailableItem("radio", 1);
+        Control.Data.AddAvailableItem("radio", 1);
         Assert.True(ev.Test(null, null, 2));
         Assert.False(ev.Test(null, null, 1));
         Assert.False(ev.Test(null, null, 10));
-        Ch("mom").Sick = false;
-        Ch("son").Sick = true;
+        Who("mom").Sick = false;
+        Who("son").Sick = true;
         Assert.False(ev.Test(null, null, 2));
-        Ch("dad").Hurt = true;
+        Who("dad").Hurt = true;
         Assert.True(ev.Test(null, null, 2));
-        Ch("dad").Gone = true;
+        Who("dad").Gone = true;
         Assert.False(ev.Test(null, null, 2));
 
-        SurvivalEvent expedition = C.TheEventManager.FindEvent("Expedition", false);
+        SurvivalEvent expedition = Control.TheEventManager.FindEvent("Expedition", false);
         Assert.True(expedition.Test(null, null, 2));
-        C.TheEventManager.CurrentExpeditionChar = Ch("mom");
+        Control.TheEventManager.CurrentExpeditionChar = Who("mom");
         Assert.False(expedition.Test(null, null, 2));
     }
 
@@ -271,7 +271,7 @@ public class SurvivalTests : GameTest
         Start(items: 0);
         SurvivalEvent once = Event("{\"_name\":\"Once\",\"_removeAfterUse\":false,\"_canBeRandomlyChosen\":false}");
         SurvivalEvent every4 = Event("{\"_name\":\"Every4\",\"_recurrence\":4,\"_canOccurToDay\":9,\"_removeAfterUse\":false,\"_canBeRandomlyChosen\":false}");
-        EventManager events = C.TheEventManager;
+        EventManager events = Control.TheEventManager;
         events.Events.AddRange(new[] { once, every4 });
         events.ExecuteEvent(once, 1, true, true, false);
         events.ExecuteEvent(every4, 1, true, true, false);
@@ -294,25 +294,25 @@ public class SurvivalTests : GameTest
         Run("click NextDay");
         Assert.Contains("A spider bit one of us.", Journal);
         Assert.Equal(Journal.Split("<x>").Length, Journal.Split("</x>").Length);
-        Assert.Contains(C.TheCharacterManager.Characters, c => c.Hurt);
+        Assert.Contains(Control.TheCharacterManager.Characters, c => c.Hurt);
 
         NextDayUntil(e => e.Name == "Raiders");
         Assert.Equal(new[] { "icon_rifle", "icon_axe", "icon_padlock" },
             new[] { 1, 2, 3 }.Select(i => ((dfSprite)Find<dfPanel>("ItemPanel3").Find("EventItem" + i)).SpriteName));
         Run("click EventItem1", "click NextDay");
         Assert.Contains("We scared the raiders away. Everyone feels safer. <br><x>" + Supply(Minus, 1, "icon_rifle"), Journal);
-        Assert.False(C.Data.IsAvailable("rifle"));
-        Assert.Contains("rifle", (List<string>)Field(C.Data, "_damagedItems"));
-        Assert.Contains(C.TheEventManager.Stories, s => s.Text == "We fought off the raiders.");
+        Assert.False(Control.Data.IsAvailable("rifle"));
+        Assert.Contains("rifle", (List<string>)Field(Control.Data, "_damagedItems"));
+        Assert.Contains(Control.TheEventManager.Stories, s => s.Text == "We fought off the raiders.");
         Assert.Equal(1, Conclusion.TimesDefendedBunker);
 
         // With no rifle, axe or padlock left nothing is offered, and the raiders rob.
-        C.Data.UseAvailableItem("axe", true);
-        C.Data.UseAvailableItem("padlock", true);
+        Control.Data.UseAvailableItem("axe", true);
+        Control.Data.UseAvailableItem("padlock", true);
         NextDayUntil(e => e.Name == "Raiders");
         Run("click NextDay");
         Assert.Contains("The raiders broke in and took something.", Journal);
-        Assert.Contains(C.TheEventManager.Stories, s => s.Text == "Raiders robbed us.");
+        Assert.Contains(Control.TheEventManager.Stories, s => s.Text == "Raiders robbed us.");
         Assert.Equal(1, Conclusion.TimesDefendedBunker);
     }
 
@@ -323,10 +323,10 @@ public class SurvivalTests : GameTest
         NextDayUntil(e => e.ForceExpedition);
         Assert.Equal("Dad is ready to go.", Find<dfLabel>("ExpeditionDad").Text);
         Run("click PackMap", "click SendDad", "click NextDay");
-        Character dad = Ch("dad");
+        Character dad = Who("dad");
         Assert.True(dad.AwayOnExpedition);
         Assert.Equal(new[] { "map" }, dad.Inventory);
-        Assert.False(C.Data.IsAvailable("map"));
+        Assert.False(Control.Data.IsAvailable("map"));
         Assert.Contains("Dad went outside on an expedition.", Journal);
         Assert.Equal("Dad is out on an expedition.", Find<dfRichTextLabel>("ExpeditionText").Text);
         Assert.Contains("[sound] play BunkerDoorClose", Output.ToString());
@@ -339,8 +339,8 @@ public class SurvivalTests : GameTest
         Assert.Contains("Dad is back from the expedition!<br>" + Supply(Plus, 1, "icon_map"), Journal);
         Assert.Contains("While Dad was away, the padlock kept the shelter safe. <br>" + Supply(Minus, 1, "icon_padlock"), Journal);
         Assert.Contains("The expedition searched the ruins.", Journal);
-        Assert.True(C.Data.IsAvailable("map"));
-        Assert.False(C.Data.IsAvailable("padlock"));
+        Assert.True(Control.Data.IsAvailable("map"));
+        Assert.False(Control.Data.IsAvailable("padlock"));
         Assert.Empty(dad.Inventory);
         Assert.Equal((1, 2), (Conclusion.SuccessfulExpeditions, Conclusion.ItemsBroughtBack));
         Assert.Contains("[sound] play BunkerDoorOpen", Output.ToString());
@@ -352,17 +352,17 @@ public class SurvivalTests : GameTest
         Start(items: 14, food: 20, water: 20);
         NextDayUntil(e => e.ForceExpedition);
         Run("click PackGasmask", "click SendDad");
-        C.Data.AddAvailableItem("gasmask", 1);
-        C.Data.UseAvailableItem("padlock", true);
-        C.TheEventManager.Events.RemoveAll(e => e.Name == "ExpFind" || e.Name == "ExpBandits");
-        C.Data.DaysSurvived = 8;
+        Control.Data.AddAvailableItem("gasmask", 1);
+        Control.Data.UseAvailableItem("padlock", true);
+        Control.TheEventManager.Events.RemoveAll(e => e.Name == "ExpFind" || e.Name == "ExpBandits");
+        Control.Data.DaysSurvived = 8;
         Run("click NextDay");
-        for (int i = 0; i < 5 && Ch("dad").AwayOnExpedition; i++)
+        for (int i = 0; i < 5 && Who("dad").AwayOnExpedition; i++)
         {
             Run("click NextDay");
         }
         Assert.Contains("Raiders broke in during the expedition and took everything!", Journal);
-        Assert.Equal(new[] { "gasmask" }, C.Data.AvailableItems);
+        Assert.Equal(new[] { "gasmask" }, Control.Data.AvailableItems);
         Assert.Equal(1, Conclusion.ItemsBroughtBack);
     }
 
@@ -372,7 +372,7 @@ public class SurvivalTests : GameTest
         Start(items: 0);
         foreach (string name in new[] { "mom", "son", "daughter" })
         {
-            Ch(name).SetDead();
+            Who(name).SetDead();
         }
         NextDayUntil(e => e.ForceExpedition);
         Run("click SendDad", "click NextDay");
@@ -386,25 +386,25 @@ public class SurvivalTests : GameTest
     public void ExpeditionsAreLostOrCapturedUnlessRiskFree()
     {
         Start(items: 0);
-        EventManager events = C.TheEventManager;
+        EventManager events = Control.TheEventManager;
         events.NextExpeditionReturnChanceBonus = -200;
-        Ch("dad").GoOnExpedition(1, 1, true, false);
+        Who("dad").GoOnExpedition(1, 1, true, false);
         Run("click NextDay");
         Assert.Contains("Dad never came back from the expedition.", Journal);
-        Assert.Equal(EDeathReason.LOST_ON_EXPEDITION, Ch("dad").DeathReason);
+        Assert.Equal(EDeathReason.LOST_ON_EXPEDITION, Who("dad").DeathReason);
 
         Kit.Set(events, "_countdownEndDay", 1);
         events.NextExpeditionReturnChanceBonus = -200;
-        Ch("mom").GoOnExpedition(1, 1, true, false);
+        Who("mom").GoOnExpedition(1, 1, true, false);
         Run("click NextDay");
         Assert.Contains("Mom was captured by bandits.", Journal);
         Assert.Equal(2, Record("ExpeditionsPerished"));
 
         events.NextExpeditionReturnChanceBonus = -200;
-        Ch("son").GoOnExpedition(1, 1, true, true);
+        Who("son").GoOnExpedition(1, 1, true, true);
         Run("click NextDay");
         Assert.Contains("Son is back from the expedition!", Journal);
-        Assert.False(Ch("son").Dead);
+        Assert.False(Who("son").Dead);
         Assert.Equal((3, 1), (Conclusion.ExpeditionCount, Conclusion.SuccessfulExpeditions));
     }
 
@@ -413,37 +413,37 @@ public class SurvivalTests : GameTest
     {
         Start(items: 0);
         string[] packed = { "gasmask", "axe", "rifle", "radio", "map" };
-        C.TheEventManager.NextExpeditionReturnChanceBonus = 200;
-        Ch("mom").Inventory.AddRange(packed);
-        Ch("mom").GoOnExpedition(1, 1, true, false);
+        Control.TheEventManager.NextExpeditionReturnChanceBonus = 200;
+        Who("mom").Inventory.AddRange(packed);
+        Who("mom").GoOnExpedition(1, 1, true, false);
         UnityEngine.Random.InitState(1);
         Run("click NextDay");
-        var damaged = (List<string>)Field(C.Data, "_damagedItems");
-        string[] broken = packed.Where(item => !C.Data.IsAvailable(item)).ToArray();
+        var damaged = (List<string>)Field(Control.Data, "_damagedItems");
+        string[] broken = packed.Where(item => !Control.Data.IsAvailable(item)).ToArray();
         Assert.Single(broken);
         Assert.Equal(broken, damaged);
         Assert.Contains("Something broke on the way back. <br>" + Supply(Minus, 1, "icon_" + broken[0]), Journal);
         Assert.All(packed.Except(broken), item => Assert.Contains(Supply(Plus, 1, "icon_" + item), Journal));
-        Assert.Equal(100, Ch("mom").Health);
+        Assert.Equal(100, Who("mom").Health);
 
-        C.TheEventManager.NextExpeditionReturnChanceBonus = 200;
-        Ch("dad").GoOnExpedition(1, 1, true, false);
+        Control.TheEventManager.NextExpeditionReturnChanceBonus = 200;
+        Who("dad").GoOnExpedition(1, 1, true, false);
         Run("click NextDay");
-        Assert.InRange(Ch("dad").Health, 60, 95);
+        Assert.InRange(Who("dad").Health, 60, 95);
     }
 
     static string Shelter() => string.Join(" ", Find<dfPanel>("Bunker").Controls.Select(c => c.name + (c.IsVisible ? "+" : "-")))
-        + " " + Find<dfLabel>("DayTitle").Text + " " + Journal + " " + C.TheSurvivalGUI.CurrentEventText + " fan:" + C.TheSurvivalGUI.FanOn
-        + " " + string.Join(",", C.Data.AvailableItems) + " " + C.TheRationManager.Water
-        + string.Join(" ", C.TheCharacterManager.Characters.Select(c => $"{c.Name} {c.Dead} {c.DeathReason} {c.AwayOnExpedition} {c.Hunger} {c.DaysSinceWater} {string.Join(",", c.Inventory)}"));
+        + " " + Find<dfLabel>("DayTitle").Text + " " + Journal + " " + Control.TheSurvivalGUI.CurrentEventText + " fan:" + Control.TheSurvivalGUI.FanOn
+        + " " + string.Join(",", Control.Data.AvailableItems) + " " + Control.TheRationManager.Water
+        + string.Join(" ", Control.TheCharacterManager.Characters.Select(c => $"{c.Name} {c.Dead} {c.DeathReason} {c.AwayOnExpedition} {c.Hunger} {c.DaysSinceWater} {string.Join(",", c.Inventory)}"));
 
     [Fact]
     public void ContinueRestoresTheSavedDay()
     {
         Start(items: 14, food: 20, water: 20);
         NextDayUntil(e => e.ForceExpedition);
-        Ch("mom").DaysSinceWater = 6;
-        Kit.Set(Ch("son"), "_nextProgressDay", 0);
+        Who("mom").DaysSinceWater = 6;
+        Kit.Set(Who("son"), "_nextProgressDay", 0);
         Run("click PackMap", "click SendDad", "click fan", "click NextDay");
         string saved = Shelter();
         Assert.Contains("Mom died of thirst.", saved);
@@ -455,11 +455,11 @@ public class SurvivalTests : GameTest
         Play(8);
         Assert.Equal("level_survival", SceneManager.GetActiveScene().name);
         Assert.Equal(saved, Shelter());
-        Assert.Same(Ch("dad"), C.TheEventManager.CurrentExpeditionChar);
+        Assert.Same(Who("dad"), Control.TheEventManager.CurrentExpeditionChar);
     }
 
-    static string Events() => string.Join(" ", C.TheEventManager.Events.Select(e => e.Name + ":" + e.NextOcurrenceDay)) + " " + C.TheEventManager.CurrentEvent.Name
-        + " " + string.Join(",", C.TheEventManager.Stories.Select(s => s.Day + s.Text)) + " " + Conclusion.YesCount + " " + Find<dfPanel>("ItemPanel2").IsVisible;
+    static string Events() => string.Join(" ", Control.TheEventManager.Events.Select(e => e.Name + ":" + e.NextOcurrenceDay)) + " " + Control.TheEventManager.CurrentEvent.Name
+        + " " + string.Join(",", Control.TheEventManager.Stories.Select(s => s.Day + s.Text)) + " " + Conclusion.YesCount + " " + Find<dfPanel>("ItemPanel2").IsVisible;
 
     [Fact]
     public void LoadingKeepsTheEventsStoriesAndTheDecisionToTake()
@@ -467,7 +467,7 @@ public class SurvivalTests : GameTest
         Start(items: 14, food: 20, water: 20);
         NextDayUntil(e => e.YesAndNoDecision);
         Run("click ButtonYes");
-        Ch("son").SetDead();
+        Who("son").SetDead();
         NextDayUntil(e => e.Name == "Spiders");
         string saved = Events();
         Assert.Matches("Rain:[1-9]", saved);

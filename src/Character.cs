@@ -717,8 +717,8 @@ public class Character : ISaveable
 		_energyLevel = (int)bf.Deserialize(file);
 		_sickLevel = (int)bf.Deserialize(file);
 		_sanityLevel = (int)bf.Deserialize(file);
-		int sz = (int)bf.Deserialize(file);
-		for (int i = 0; i < sz; i++)
+		int inventoryCount = (int)bf.Deserialize(file);
+		for (int i = 0; i < inventoryCount; i++)
 		{
 			_inventory.Add(bf.Deserialize(file) as string);
 		}
@@ -743,14 +743,14 @@ public class Character : ISaveable
 		_injuryChanged = (bool)bf.Deserialize(file);
 		_tirednessChanged = (bool)bf.Deserialize(file);
 		_deathChanged = (bool)bf.Deserialize(file);
-		string str = bf.Deserialize(file) as string;
-		if (string.IsNullOrEmpty(str))
+		string tag = bf.Deserialize(file) as string;
+		if (string.IsNullOrEmpty(tag))
 		{
 			_tag = null;
 		}
 		else
 		{
-			_tag = str;
+			_tag = tag;
 		}
 		
 		Initialize(false, true, false);
@@ -1511,11 +1511,11 @@ public class Character : ISaveable
 		SurvivalControl sControl = SurvivalControl;
 
 		int result = -1;
-		int max = -999;
+		int bestScore = -999;
 		
 		for(int i = 0; i < parts.Count; i++)
 		{
-			int matchcolor = 0;
+			int matchScore = 0;
 
 			if (_dead)
 			{
@@ -1539,59 +1539,59 @@ public class Character : ISaveable
 
 				if ((_sick && parts[i].Sick) || (!_sick && !parts[i].Sick))
 				{
-					matchcolor++;
+					matchScore++;
 				} else {
-					matchcolor--;
+					matchScore--;
 				}
 
 				if ((_hurt && parts[i].Hurt) || (!_hurt && !parts[i].Hurt))
 				{
-					matchcolor++;
+					matchScore++;
 				} else {
-					matchcolor--;
+					matchScore--;
 				}
 
 				if ((_tired && parts[i].Tired) || (!_tired && !parts[i].Tired))
 				{
-					matchcolor++;
+					matchScore++;
 				} else {
-					matchcolor--;
+					matchScore--;
 				}
 
 				if ((_fatigued && parts[i].Fatigued) || (!_fatigued && !parts[i].Fatigued))
 				{
-					matchcolor++;
+					matchScore++;
 				} else {
-					matchcolor--;
+					matchScore--;
 				}
 
 				if ((_crazy && parts[i].Crazy) || (!_crazy && !parts[i].Crazy))
 				{
-					matchcolor++;
+					matchScore++;
 				} else {
-					matchcolor--;
+					matchScore--;
 				}
 
 				if (_progressIndex == parts[i].ProgressIndex)
 				{
-					matchcolor += 5;
+					matchScore += 5;
 				} else if (_progressIndex > parts[i].ProgressIndex)
 				{
-					matchcolor += 5 - (_progressIndex - parts[i].ProgressIndex);
+					matchScore += 5 - (_progressIndex - parts[i].ProgressIndex);
 				} else {
-					matchcolor -= 5;
+					matchScore -= 5;
 				}
 
 				if (forceVariant >= 0 && forceVariant == parts[i].Variant)
 				{
-					matchcolor += PARAM_MAX_VALUE;
+					matchScore += PARAM_MAX_VALUE;
 				}
 
 				bool validResult = false;
-				if (matchcolor > max)
+				if (matchScore > bestScore)
 				{
 					validResult = true;
-				} else if (matchcolor == max)
+				} else if (matchScore == bestScore)
 				{
 					if (parts[i].Sick && _sick)
 						validResult = true;
@@ -1600,7 +1600,7 @@ public class Character : ISaveable
 				if (validResult)
 				{
 					result = i;
-					max = matchcolor;
+					bestScore = matchScore;
 				}
 			}
 		}
@@ -1805,9 +1805,9 @@ public class Character : ISaveable
 					_awayOnExpedition = false;
 					if (!_ignoreExpeditionEvent)
 					{
-						int ev = eventManager.ExecuteEvent(eventManager.SelectNextExpeditionEvent(), SurvivalControl.Data.DaysSurvived, false, true, canUseProtection);
+						int effectsApplied = eventManager.ExecuteEvent(eventManager.SelectNextExpeditionEvent(), SurvivalControl.Data.DaysSurvived, false, true, canUseProtection);
 						eventManager.ExecuteEvent(eventManager.FindEvent("PostExpedition", false), SurvivalControl.Data.DaysSurvived, false, true, canUseProtection);
-						if (ev == 0)
+						if (effectsApplied == 0)
 						{
 							eventManager.GetExpeditionEndInfo(sControl.TheSurvivalGUI.StatusText, _expeditionEndParams);
 							SurvivalGUI.AddLineBreak(sControl.TheSurvivalGUI.StatusText, 2, true, true);
@@ -1908,11 +1908,9 @@ public class Character : ISaveable
 		CharacterManager manager = SurvivalControl.TheCharacterManager;
 
 		int avgCharLevel = (_energy + _health + _sanity) / 3;
-		int chance = GameSessionData.Instance.Setup.GameType == EGameType.TUTORIAL ? 100 : avgCharLevel + UnityEngine.Random.Range(manager.ExpeditionChanceMin, manager.ExpeditionChanceMax);
+		int chance = GameSessionData.Instance.Setup.GameType == EGameType.TUTORIAL ? PARAM_MAX_VALUE : avgCharLevel + UnityEngine.Random.Range(manager.ExpeditionChanceMin, manager.ExpeditionChanceMax);
 		chance += chanceBonus;
-		bool ret = _special || UnityEngine.Random.Range(0, PARAM_MAX_VALUE) < chance || SurvivalControl.TheEventManager.CanUseProtection();
-	
-		return ret;
+		return _special || UnityEngine.Random.Range(0, PARAM_MAX_VALUE) < chance || SurvivalControl.TheEventManager.CanUseProtection();
 	}
 
 	public bool UpdateExpedition()
@@ -2042,14 +2040,11 @@ public class Character : ISaveable
 		{
 			if (forceLevel)
 			{
-				if (forceLevel)
+				if (maxedLevel)
 				{
-					if (maxedLevel)
-					{
-						ChangeSanity(_crazy);
-					} else {
-						_sanity = _sanityLevel + (_crazy ? 1 : -1);
-					}
+					ChangeSanity(_crazy);
+				} else {
+					_sanity = _sanityLevel + (_crazy ? 1 : -1);
 				}
 			} else {
 				Crazy = crazy;
@@ -2063,14 +2058,11 @@ public class Character : ISaveable
 		{
 			if (forceLevel)
 			{
-				if (forceLevel)
+				if (maxedLevel)
 				{
-					if (maxedLevel)
-					{
-						ChangeEnergy(_tired);
-					} else {
-						_energy = _energyLevel + (_tired ? 1 : -1);
-					}
+					ChangeEnergy(_tired);
+				} else {
+					_energy = _energyLevel + (_tired ? 1 : -1);
 				}
 			} else {
 				Tired = tired;

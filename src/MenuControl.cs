@@ -25,8 +25,8 @@ public class MenuControl : MonoBehaviour
     //Buttons
     public event End HideButtons;
     public event End ShowButtons;
-    public event MenuControl.End HideExtraInfo;
-    public event MenuControl.End ShowExtraInfo;
+    public event End HideExtraInfo;
+    public event End ShowExtraInfo;
     //
     public delegate void Reset();
     public event Reset ResetClassicGame;
@@ -136,7 +136,7 @@ public class MenuControl : MonoBehaviour
 
     #region PROPERTIES
     #region HANLDE BASIS
-    private Assets.GUI.MainMenu.MenuPanel CurrentPanel
+    private MenuPanel CurrentPanel
     {
         get;
         set;
@@ -403,13 +403,6 @@ public class MenuControl : MonoBehaviour
             StartCoroutine(ReloadMenuDelayed());
         }
 
-
-        if (_forceReload)
-        {
-            _forceReload = false;
-            StartCoroutine(ReloadMenuDelayed());
-        }
-
 		CheckBackButtton(Input.GetKeyDown(KeyCode.Escape));
     }
     
@@ -455,22 +448,22 @@ public class MenuControl : MonoBehaviour
     {
         SetCurrnetMenuPanel(CurrentPanel.BackView);
     }
-    public void SetCurrnetMenuPanel(int newPanel)
+    public void SetCurrnetMenuPanel(int newView)
     {
-        SetCurrnetMenuPanel((EMenuCurrentView) newPanel);
+        SetCurrnetMenuPanel((EMenuCurrentView) newView);
     }
 
-    private void SetCurrnetMenuPanel(EMenuCurrentView newPanel)
+    private void SetCurrnetMenuPanel(EMenuCurrentView newView)
     {
-        var newView = GetPanel(newPanel);
-        if (newView != this.CurrentPanel)
+        var newPanel = GetPanel(newView);
+        if (newPanel != this.CurrentPanel)
         {
-            ChangeView(newView, this.CurrentPanel);
-            CurrentPanel = newView;
+            ChangeView(newPanel, this.CurrentPanel);
+            CurrentPanel = newPanel;
         }
     }
 
-    private Assets.GUI.MainMenu.MenuPanel GetPanel(EMenuCurrentView view)
+    private MenuPanel GetPanel(EMenuCurrentView view)
     {
         switch (view)
         {
@@ -499,7 +492,7 @@ public class MenuControl : MonoBehaviour
         return null;
     }
 
-    private void ChangeView(Assets.GUI.MainMenu.MenuPanel newView, Assets.GUI.MainMenu.MenuPanel oldView)
+    private void ChangeView(MenuPanel newView, MenuPanel oldView)
     {
         oldView.Hide();
         newView.Show();
@@ -544,42 +537,42 @@ public class MenuControl : MonoBehaviour
         }
     }
 
-    private string GetRatio(int val1, int val2)
+    private string GetRatio(int survived, int perished)
     {
-        float sum = val1 + val2;
+        float sum = survived + perished;
         if (Mathf.Approximately(sum, 0))
         {
             return Settings.Data.LocalizationManager.GetValue("menu_score_ratio_no_data");
         }
-        float val = val1 / sum;
+        float ratio = survived / sum;
 
-        return (val * 100).ToString("0.");
+        return (ratio * 100).ToString("0.");
     }
 
-    private void AddRecord(string title, string val1, string val2)
+    private void AddRecord(string title, string value, string total)
     {
         if (_scorePanel != null )
         {
-            if (string.IsNullOrEmpty(title) || string.IsNullOrEmpty(val1) || string.IsNullOrEmpty(val2))
+            if (string.IsNullOrEmpty(title) || string.IsNullOrEmpty(value) || string.IsNullOrEmpty(total))
             {
                 return;
             }
 
-            _scorePanel.RecordText.text += string.Format(title, val1, val2);
+            _scorePanel.RecordText.text += string.Format(title, value, total);
             _scorePanel.RecordText.text += '\n';
         }
     }
 
-    private void AddRecord(string title, string val)
+    private void AddRecord(string title, string value)
     {
         if (_scorePanel != null)
         {
-            if (string.IsNullOrEmpty(title) || string.IsNullOrEmpty(val))
+            if (string.IsNullOrEmpty(title) || string.IsNullOrEmpty(value))
             {
                 return;
             }
 
-            _scorePanel.RecordText.text += string.Format(title, val);
+            _scorePanel.RecordText.text += string.Format(title, value);
             _scorePanel.RecordText.text += '\n';
         }
     }
@@ -589,11 +582,11 @@ public class MenuControl : MonoBehaviour
     #region HANDLE ACHIEVEMENTS
 private void LoadAchievements()
     {
-        TextCollection achi = Settings.Data.PlayerProfile.Achievements;
+        TextCollection achievements = Settings.Data.PlayerProfile.Achievements;
 
-        if (achi != null)
+        if (achievements != null)
         {
-            for (int index = 0; index < achi.Length; index++)
+            for (int index = 0; index < achievements.Length; index++)
             {
                 this._scorePanel.LoadAchievemnts(index);
             }
@@ -648,8 +641,6 @@ private void LoadAchievements()
 
     private IEnumerator ControlAnimations()
     {
-        int count = 0;
-
         float nextInterruption = GetNextInterruptionTime();
 
         while (_endAction == EMenuEndAction.NONE)
@@ -658,12 +649,10 @@ private void LoadAchievements()
 
             if(Time.time > nextInterruption)
             {
-                count++;
-
                 nextInterruption = GetNextInterruptionTime();
 
                 int anim_id = Random.Range(0, 2);
-                bool invert = (anim_id == 1 ? true : false);
+                bool invert = anim_id == 1;
                 var toAnim = _backAnimations[Random.Range(0, _backAnimations.Length)];
 				toAnim.transform.eulerAngles = invert ? Vector3.zero : new Vector3(180, 0, 180);
 				switch (anim_id)
@@ -746,12 +735,12 @@ private void LoadAchievements()
         }
     }
     #region HANDLE DIFFICULTY
-    private string GetDifficultyText(string p1, string p2)
+    private string GetDifficultyText(string difficulty, string stat)
     {
         
         if (_difficultyTexts != null)
         {
-            return _difficultyTexts.GetParametrisedEntry(null, null, new [] {p1, p2});
+            return _difficultyTexts.GetParametrisedEntry(null, null, new [] {difficulty, stat});
         }
 
         return string.Empty;
@@ -785,17 +774,17 @@ private void LoadAchievements()
     {
         if (_difficultyPanel)
         {
-            string fam = string.Empty;
+            string familyMembers = string.Empty;
             if (GameSessionData.Instance.GetCurrentDifficulty().FamilyMembersCollected.Value1 == GameSessionData.Instance.GetCurrentDifficulty().FamilyMembersCollected.Value2)
             {
-                fam = (GameSessionData.Instance.GetCurrentDifficulty().FamilyMembersCollected.Value + 1).ToString();
+                familyMembers = (GameSessionData.Instance.GetCurrentDifficulty().FamilyMembersCollected.Value + 1).ToString();
             }
             else
             {
-                fam = string.Format("{0} - {1}", GameSessionData.Instance.GetCurrentDifficulty().FamilyMembersCollected.Value1 + 1, GameSessionData.Instance.GetCurrentDifficulty().FamilyMembersCollected.Value2 + 1);
+                familyMembers = string.Format("{0} - {1}", GameSessionData.Instance.GetCurrentDifficulty().FamilyMembersCollected.Value1 + 1, GameSessionData.Instance.GetCurrentDifficulty().FamilyMembersCollected.Value2 + 1);
             }
 
-            _difficultyPanel.DifficultyDataPanelSurvival.SetValue("FamilyMembers", fam);
+            _difficultyPanel.DifficultyDataPanelSurvival.SetValue("FamilyMembers", familyMembers);
             _difficultyPanel.DifficultyDataPanelSurvival.SetValue("ItemsCollected",  GetDifficultyText(currentDifficultyString, "shelterstock"));
             string food = string.Empty;
             if (GameSessionData.Instance.GetCurrentDifficulty().FoodCollected.Value1 == GameSessionData.Instance.GetCurrentDifficulty().FoodCollected.Value2)
@@ -829,12 +818,12 @@ private void LoadAchievements()
     {
         List<string> items = new List<string>();
         //need to show items n game
-        foreach (GameObject it in GameSessionData.Instance.Setup.CollectItems)
+        foreach (GameObject collectItem in GameSessionData.Instance.Setup.CollectItems)
         {
-            Item itm = it.GetComponentInChildren<Item>();
-            if (itm)
+            Item item = collectItem.GetComponentInChildren<Item>();
+            if (item)
             {
-                items.Add(itm.IconName);
+                items.Add(item.IconName);
             }
         }
 
@@ -917,7 +906,7 @@ private void LoadAchievements()
         }
 
         _challengePanel.Set(setups);
-        this._challengePanel.PopulateChallenges(setups, EChallengeSort.NEWEST, 0, CHALLENGE_SLOT_COUNT);
+        this._challengePanel.PopulateChallenges(setups, EChallengeSort.NEWEST, CHALLENGE_DEAFULT_FIRST_SLOT_INDEX, CHALLENGE_SLOT_COUNT);
     }
 
     private void AddGameSetups(EGameType gameType)
@@ -1190,7 +1179,6 @@ private void LoadAchievements()
 
     void InitializeChallengeSurvivalGame()
     {
-        SDifficultyData difficulty = GameSessionData.Instance.GetCurrentDifficulty();
         GameSessionData.Instance.SetSurvivalData(false, true, 0, 0, 0, 0);
         InitializeGame(EGameType.CHALLENGE_SURVIVAL);
     }

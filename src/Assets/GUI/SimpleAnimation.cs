@@ -76,10 +76,10 @@ namespace Assets.GUI
 		/// mid-animation. It stays off even if another coroutine turns it back on.
 		/// </summary>
 		private System.Collections.IEnumerator DisableEventSystem(
-			dfTweenPlayableBase animator)
+			dfTweenPlayableBase tween)
 		{
 			touchCount = Input.touchCount;
-			while(animator.IsPlaying)
+			while(tween.IsPlaying)
 			{
 				eventSystem.enabled = false;
 

@@ -345,19 +345,19 @@ namespace Assets.GUI.MainMenu
             _challengeSort = sort;
             this.OrderChallenges(challenges, sort);
 
-            int _currentChallengeIndex = _challengeFirstSlotIndex;
+            int challengeIndex = _challengeFirstSlotIndex;
             for(var i = 0; i < count; ++i)
             {
-                if(_currentChallengeIndex >= challenges.Count)
+                if(challengeIndex >= challenges.Count)
                 {
                     Buttons[i].Lock();
                     continue;
                 }
 
-                if(!challenges[_currentChallengeIndex] || !challenges[_currentChallengeIndex].Enabled ||
-                    challenges[_currentChallengeIndex].Version > Settings.VersionId)
+                if(!challenges[challengeIndex] || !challenges[challengeIndex].Enabled ||
+                    challenges[challengeIndex].Version > Settings.VersionId)
                 {
-                    _currentChallengeIndex++;
+                    challengeIndex++;
                     i--;
                     continue;
                 }
@@ -365,43 +365,43 @@ namespace Assets.GUI.MainMenu
                 switch(sort)
                 {
                     case EChallengeSort.SCAVENGE:
-                        if(challenges[_currentChallengeIndex].GameType != EGameType.CHALLENGE_SCAVENGE)
+                        if(challenges[challengeIndex].GameType != EGameType.CHALLENGE_SCAVENGE)
                         {
-                            _currentChallengeIndex++;
+                            challengeIndex++;
                             i--;
                             continue;
                         }
                         break;
                     case EChallengeSort.SURVIVAL:
-                        if(challenges[_currentChallengeIndex].GameType != EGameType.CHALLENGE_SURVIVAL)
+                        if(challenges[challengeIndex].GameType != EGameType.CHALLENGE_SURVIVAL)
                         {
-                            _currentChallengeIndex++;
+                            challengeIndex++;
                             i--;
                             continue;
                         }
                         break;
                 }
 
-                if(Settings.Data.PlayerProfile.WasChallengeCompleted(challenges[_currentChallengeIndex].name))
+                if(Settings.Data.PlayerProfile.WasChallengeCompleted(challenges[challengeIndex].name))
                 {
                     Buttons[i].UnLock(
-                        Settings.Data.LocalizationManager.GetValue(challenges[_currentChallengeIndex].SetupName),
-                        challenges[_currentChallengeIndex].GameType,
-                        GetRecordDateText(challenges[_currentChallengeIndex]),
-                        GetRecordTimeText(challenges[_currentChallengeIndex]),
-                        challenges[_currentChallengeIndex]);
+                        Settings.Data.LocalizationManager.GetValue(challenges[challengeIndex].SetupName),
+                        challenges[challengeIndex].GameType,
+                        GetRecordDateText(challenges[challengeIndex]),
+                        GetRecordTimeText(challenges[challengeIndex]),
+                        challenges[challengeIndex]);
                 }
                 else
                 {
                     Buttons[i].UnLock(
-                        Settings.Data.LocalizationManager.GetValue(challenges[_currentChallengeIndex].SetupName),
-                        challenges[_currentChallengeIndex].GameType,
-                        challenges[_currentChallengeIndex]);
+                        Settings.Data.LocalizationManager.GetValue(challenges[challengeIndex].SetupName),
+                        challenges[challengeIndex].GameType,
+                        challenges[challengeIndex]);
                 }
 
-                _currentChallengeIndex++;
+                challengeIndex++;
             }
-            _challengeLastSlotIndex = _currentChallengeIndex;
+            _challengeLastSlotIndex = challengeIndex;
 
             _nextButton.gameObject.SetActive(ChallengeScrollNext);
             _prevButtom.gameObject.SetActive(ChallengeScrollPrev);

@@ -152,17 +152,17 @@ namespace Assets.GUI.MainMenu
             this.GameModeImg.sprite = gameModeImg;
         }
 
-        public void SetActive(EGameType _gameType)
+        public void SetActive(EGameType gameType)
         {
             GameSessionData.Instance.ToLoad = false;
 
-            this.DifficultyDataPanelFull.gameObject.SetActive(_gameType == EGameType.FULL);
-            this.DifficultyDataPanelScavenge.gameObject.SetActive(_gameType == EGameType.SCAVENGE);
-            this.DifficultyDataPanelSurvival.gameObject.SetActive(_gameType == EGameType.SURVIVAL);
-            this.DifficultyButtons.gameObject.SetActive(_gameType != EGameType.TUTORIAL && _gameType != EGameType.CHALLENGE_SCAVENGE && _gameType != EGameType.CHALLENGE_SURVIVAL);
+            this.DifficultyDataPanelFull.gameObject.SetActive(gameType == EGameType.FULL);
+            this.DifficultyDataPanelScavenge.gameObject.SetActive(gameType == EGameType.SCAVENGE);
+            this.DifficultyDataPanelSurvival.gameObject.SetActive(gameType == EGameType.SURVIVAL);
+            this.DifficultyButtons.gameObject.SetActive(gameType != EGameType.TUTORIAL && gameType != EGameType.CHALLENGE_SCAVENGE && gameType != EGameType.CHALLENGE_SURVIVAL);
 
-            this.DifficultyDataPanelScavengeChallenge.gameObject.SetActive(_gameType == EGameType.CHALLENGE_SCAVENGE);
-            this.DifficultyDataPanelSurvivalChallenge.gameObject.SetActive(_gameType == EGameType.CHALLENGE_SURVIVAL);
+            this.DifficultyDataPanelScavengeChallenge.gameObject.SetActive(gameType == EGameType.CHALLENGE_SCAVENGE);
+            this.DifficultyDataPanelSurvivalChallenge.gameObject.SetActive(gameType == EGameType.CHALLENGE_SURVIVAL);
         }
 
         public string SetDifficultyButtonsColor(EGameDifficulty difficulty)

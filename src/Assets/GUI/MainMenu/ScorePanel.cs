@@ -46,13 +46,13 @@ namespace Assets.GUI.MainMenu
         private Dictionary<int, Achievement> Achievements =
             new Dictionary<int, Achievement>();
 
-        private bool Move { get; set; }
+        private bool IsMoving { get; set; }
 
         private float smoothTime = 0.1f;
 
         private void Start()
         {
-            Move = false;
+            IsMoving = false;
             buttonDown.onClick.RemoveAllListeners();
             buttonDown.onClick.AddListener(onButtonClickDown);
             buttonUp.onClick.RemoveAllListeners();
@@ -63,7 +63,7 @@ namespace Assets.GUI.MainMenu
         {
             // Presses during a running scroll are ignored, so two coroutines never fight over the
             // position and currentVelocity.
-            if (!Move)
+            if (!IsMoving)
             {
                 // Each press moves one item: with 5 achievements the step is 1 / 4 = 0.25 of the
                 // normalized range. With one achievement the step is infinite, and MoveScroll
@@ -76,7 +76,7 @@ namespace Assets.GUI.MainMenu
 
         void onButtonClickDown()
         {
-            if (!Move)
+            if (!IsMoving)
             {
                 StartCoroutine(
                     MoveScroll(_scrollRect.verticalNormalizedPosition -
@@ -96,7 +96,7 @@ namespace Assets.GUI.MainMenu
                 newPosition = 1;
             }
 
-            Move = true;
+            IsMoving = true;
             // SmoothDamp only approaches its target, so the loop stops within 0.0005 and the final
             // line snaps to the exact value.
             while (Mathf.Abs(_scrollRect.verticalNormalizedPosition -
@@ -110,7 +110,7 @@ namespace Assets.GUI.MainMenu
             }
 
             _scrollRect.verticalNormalizedPosition = newPosition;
-            Move = false;
+            IsMoving = false;
         }
 
 

@@ -411,9 +411,9 @@ public class SurvivalControl : MonoBehaviour, IDestroyable
         _survivalGUI.ShowJournalTemp(_survivalGUI.JournalHiddenTemp);
     }
 
-    private void PlayDaySound(ref string sound, string standard)
+    private void PlayDaySound(ref string sound, string defaultSound)
     {
-        GlobalTools.PlaySound(string.IsNullOrEmpty(sound) ? standard : sound);
+        GlobalTools.PlaySound(string.IsNullOrEmpty(sound) ? defaultSound : sound);
         sound = null;
     }
 
@@ -610,16 +610,16 @@ public class SurvivalControl : MonoBehaviour, IDestroyable
         Raise(HideJournal);
     }
 
-    public void InvokeShowJournalTemp(CustomAction a)
+    public void InvokeShowJournalTemp(CustomAction onDone)
     {
         Raise(ShowJournalTemp);
-        StartCoroutine(_survivalGUI.TransitionJournalTemp(a));
+        StartCoroutine(_survivalGUI.TransitionJournalTemp(onDone));
     }
 
-    public void InvokeHideJournalTemp(CustomAction a)
+    public void InvokeHideJournalTemp(CustomAction onDone)
     {
         Raise(HideJournalTemp);
-        StartCoroutine(_survivalGUI.TransitionJournalTemp(a));
+        StartCoroutine(_survivalGUI.TransitionJournalTemp(onDone));
     }
 
     public void InvokeTimerFadeIn()

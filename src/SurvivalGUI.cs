@@ -225,28 +225,28 @@ public class SurvivalGUI : ISaveable
         }
     }
 
-    void ShowRationPanelValue(float val, dfSprite[] rations, dfLabel extraRations)
+    void ShowRationPanelValue(float amount, dfSprite[] rations, dfLabel extraRations)
     {
 
-        var integer = Mathf.FloorToInt(val);
+        var wholeRations = Mathf.FloorToInt(amount);
 
         extraRations.IsVisible = false;
 
         for (var i = 0; i < rations.Length; i++)
         {
-            rations[i].IsVisible = (i < integer);
+            rations[i].IsVisible = (i < wholeRations);
             rations[i].FillAmount = 1f;
         }
 
-        extraRations.IsVisible = val > rations.Length;
+        extraRations.IsVisible = amount > rations.Length;
 
         if (extraRations.IsVisible)
         {
-            var extra = Mathf.FloorToInt(val - rations.Length);
+            var extra = Mathf.FloorToInt(amount - rations.Length);
 
             if (extra == 0)
             {
-                extraRations.Text = string.Format("+{0}", string.Empty);
+                extraRations.Text = "+";
             }
             else
             {
@@ -254,17 +254,17 @@ public class SurvivalGUI : ISaveable
             }
         }
 
-        var remainder = val - integer;
+        var remainder = amount - wholeRations;
         if (remainder > 0)
         {
-            if (integer >= rations.Length)
+            if (wholeRations >= rations.Length)
             {
                 extraRations.IsVisible = true;
             }
-            else if (rations.Length > integer)
+            else if (rations.Length > wholeRations)
             {
-                rations[integer].IsVisible = true;
-                rations[integer].FillAmount = remainder;
+                rations[wholeRations].IsVisible = true;
+                rations[wholeRations].FillAmount = remainder;
             }
         }
     }
@@ -431,7 +431,6 @@ public class SurvivalGUI : ISaveable
                 {
                     for (var i = 0; i < panel.transform.childCount; i++)
                     {
-                        var child = panel.Controls[i];
                         var eventItem = panel.transform.GetChild(i).GetComponent<EventItem>();
 
                         if (showItem && eventItem != null)
@@ -589,20 +588,20 @@ public class SurvivalGUI : ISaveable
         EnableInteractionLayer(false, false);
     }
 
-    public void EnableInteractionLayer(bool enable, bool flag)
+    public void EnableInteractionLayer(bool enable, bool remember)
     {
         if (_interactionLayer != null)
         {
             _interactionLayer.gameObject.SetActive(enable);
         }
 
-        if (flag)
+        if (remember)
         {
             _interactionLayerActive = enable;
         }
     }
 
-    public void ShowJournalTemp(bool show, SurvivalControl.CustomAction a = null)
+    public void ShowJournalTemp(bool show, SurvivalControl.CustomAction onDone = null)
     {
         var control = SurvivalControl;
 
@@ -613,7 +612,7 @@ public class SurvivalGUI : ISaveable
                 if (_journalHiddenTemp)
                 {
                     _journalHiddenTemp = false;
-                    control.InvokeShowJournalTemp(a);
+                    control.InvokeShowJournalTemp(onDone);
                     EnableInteractionLayer(false, true);
                 }
             }
@@ -622,22 +621,22 @@ public class SurvivalGUI : ISaveable
                 if (!_journalHiddenTemp)
                 {
                     _journalHiddenTemp = true;
-                    control.InvokeHideJournalTemp(a);
+                    control.InvokeHideJournalTemp(onDone);
                     EnableInteractionLayer(true, true);
                 }
             }
         }
     }
 
-    public System.Collections.IEnumerator TransitionJournalTemp(SurvivalControl.CustomAction a)
+    public System.Collections.IEnumerator TransitionJournalTemp(SurvivalControl.CustomAction onDone)
     {
         _journalTransitioning = true;
         yield return new WaitForSeconds(1f);
         _journalTransitioning = false;
 
-        if (a != null)
+        if (onDone != null)
         {
-            a();
+            onDone();
         }
     }
 
@@ -1078,17 +1077,15 @@ public class SurvivalGUI : ISaveable
         return false;
     }
 
-    void ShowTooltip(dfLabel tooltip, bool show, string val, Vector2 offset)
+    void ShowTooltip(dfLabel tooltip, bool show, string text, Vector2 offset)
     {
         if (tooltip != null)
         {
             if (show)
             {
-                if (!string.IsNullOrEmpty(val))
+                if (!string.IsNullOrEmpty(text))
                 {
-                    var resHandler = GameObject.FindObjectOfType<ResolutionHandler>();
-
-                    tooltip.Text = val;
+                    tooltip.Text = text;
 
                     // the offset from the cursor to the bottom right corner of the tooltip
                     var delta = new Vector2(0, tooltip.Height + 25f);
@@ -1098,7 +1095,7 @@ public class SurvivalGUI : ISaveable
                     var manager = tooltip.GetManager();
                     var pos = Input.mousePosition;
 
-                    pos = tooltip.GetManager().ScreenToGui(pos) - delta;
+                    pos = manager.ScreenToGui(pos) - delta;
 
                     if (pos.y < 0)
                     {
@@ -1126,12 +1123,12 @@ public class SurvivalGUI : ISaveable
         }
     }
 
-    public void ShowTooltip(bool show, string val1, string val2)
+    public void ShowTooltip(bool show, string title, string body)
     {
-        var multipleVals = !string.IsNullOrEmpty(val2);
+        var multipleVals = !string.IsNullOrEmpty(body);
 
-        ShowTooltip(_tooltip2, (show && multipleVals), val2, Vector2.zero);
-        ShowTooltip(_tooltip1, show, val1, multipleVals ? new Vector2(0f, _tooltip2.Height) : Vector2.zero);
+        ShowTooltip(_tooltip2, (show && multipleVals), body, Vector2.zero);
+        ShowTooltip(_tooltip1, show, title, multipleVals ? new Vector2(0f, _tooltip2.Height) : Vector2.zero);
 
         _tooltip2.Position = new Vector3(_tooltip1.Position.x, _tooltip2.Position.y, _tooltip2.Position.z);
     }
@@ -1140,7 +1137,7 @@ public class SurvivalGUI : ISaveable
     public void UpdateHat(bool show, List<CharBodyPartData> hatSlots, GameUnlock hat, string charId)
     {
         var builder = hat == null ? null : new StringBuilder(hat.Id + "_" + charId + "_");
-        var str = hat == null ? null : builder.ToString();
+        var prefix = hat == null ? null : builder.ToString();
 
         for (var i = 0; i < hatSlots.Count; i++)
         {
@@ -1154,7 +1151,7 @@ public class SurvivalGUI : ISaveable
             {
                 sprite.Atlas = GetAdditionalContentAtlas(hat.GetParameter("atlas"));
                 sprite.SpriteName = builder.Append(hatSlots[i].DecorSuffix).ToString();
-                builder.Remove(str.Length, builder.Length - str.Length);
+                builder.Remove(prefix.Length, builder.Length - prefix.Length);
             }
         }
     }

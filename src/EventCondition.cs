@@ -31,7 +31,7 @@ public class EventCondition
 
 	public bool ExclusiveCondition { get { return _exclusive; } }
 
-	public bool Test( SurvivalEvent parentEvent, string itemUsed, bool p2 )
+	public bool Test( SurvivalEvent parentEvent, string itemUsed, bool itemsRemoved )
 	{
 		SurvivalControl control = EventManager.Control;
 		bool result = false;

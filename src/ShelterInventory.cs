@@ -13,7 +13,7 @@ public class ShelterInventory : MonoBehaviour
         }
     }
 
-    public void AddItem(string item)
+    public void AddItem(string itemName)
     {
         // The first scene Item with a matching SurvivalName is added. If none match, nothing is
         // added.
@@ -22,7 +22,7 @@ public class ShelterInventory : MonoBehaviour
         {
             for (int i = 0; i < items.Length; ++i)
             {
-                if (items[i].SurvivalName == item)
+                if (items[i].SurvivalName == itemName)
                 {
                     _items.Add(items[i]);
                     break;
@@ -44,10 +44,10 @@ public class ShelterInventory : MonoBehaviour
         }
         else
         {
-            int dims = _items.Count - count;
-            if (dims > 0)
+            int excess = _items.Count - count;
+            if (excess > 0)
             {
-                _items.RemoveRange(count, _items.Count - count);
+                _items.RemoveRange(count, excess);
             }
         }
     }

@@ -190,22 +190,21 @@ public class SurvivalEvent : ScriptableObject
 		// conditions are processed in groups to preserve logical sequences sent through the UI. 
 		// Its not practical to show layered sections of conditions, so this has to do
 		bool? currentValue = null;
-		bool? previousValue = null;
 		int groupIndex = 0;
 		
 		for( int i = 0; i < _conditions.Count; i ++ ){
 			
-			bool b = _conditions[i].Test( parentEvent, itemUsed, false );
+			bool passed = _conditions[i].Test( parentEvent, itemUsed, false );
 			
 			if( !currentValue.HasValue ) {
 				//set the current value to what this first condition returns.
-				currentValue = b;
+				currentValue = passed;
 			}
 
 			// an exclusive condition must be true for the whole test to pass
 			if( _conditions[i].ExclusiveCondition )
 			{
-				if( !b )
+				if( !passed )
 				{
 					return false;
 					
@@ -218,12 +217,10 @@ public class SurvivalEvent : ScriptableObject
 			// if this is just the first condition in its sequence
 			if ( groupIndex == 0 ){
 				
-				previousValue = currentValue;
-				currentValue = b ? previousValue : false;
+				currentValue = passed ? currentValue : false;
 			} else {
 				
-				bool? thisValue = currentValue;
-				currentValue = b ? true : thisValue;
+				currentValue = passed ? true : currentValue;
 			}
 			
 			groupIndex++;
@@ -602,7 +599,7 @@ public class SurvivalEvent : ScriptableObject
 
 	public int Execute( bool success, string itemUsed, bool foodUsed, bool waterUsed, bool itemsRemoved, bool useDescriptionIfEffects, bool protection ){
 
-		SurvivalGUI SurvivalGUI = SurvivalControl.TheSurvivalGUI;
+		SurvivalGUI gui = SurvivalControl.TheSurvivalGUI;
 		
 		int successCount = 0;
 		int effectsSinceLastPrebreak = 0;
@@ -635,8 +632,8 @@ public class SurvivalEvent : ScriptableObject
 					if( thisEffect ){
 						
 						if( useDescriptionIfEffects && successCount == 0){
-							SurvivalGUI.StatusText.Append(Settings.Data.LocalizationManager.GetValue(GetRandomDescription()));
-							SurvivalGUI.AddLineBreak( SurvivalGUI.StatusText, 2, true, true );
+							gui.StatusText.Append(Settings.Data.LocalizationManager.GetValue(GetRandomDescription()));
+							SurvivalGUI.AddLineBreak( gui.StatusText, 2, true, true );
 						}
 
 						string effectDesc = _successEffects[i].Description;
@@ -649,10 +646,10 @@ public class SurvivalEvent : ScriptableObject
 								
 								if( prebreakDone )
 								{
-									SurvivalGUI.StatusText.Append( SUPPLY_OUTRO );;
+									gui.StatusText.Append( SUPPLY_OUTRO );
 								}
 								
-								SurvivalGUI.AddLineBreak( SurvivalGUI.StatusText, 2, true, true );
+								SurvivalGUI.AddLineBreak( gui.StatusText, 2, true, true );
 								
 								totalInfoEffects = 0;
 								prebreakDone = false;
@@ -660,12 +657,12 @@ public class SurvivalEvent : ScriptableObject
 							
 							effectsSinceLastPrebreak ++;
 							
-							SurvivalGUI.StatusText.Append(Settings.Data.LocalizationManager.GetValue(effectDesc));
+							gui.StatusText.Append(Settings.Data.LocalizationManager.GetValue(effectDesc));
 							
 							TryToRecordStory( _successEffects[i] );
 						}
 
-						bool info = TryToShowSupplyInfo( _successEffects[i], SurvivalGUI.StatusText, ref prebreakDone );
+						bool info = TryToShowSupplyInfo( _successEffects[i], gui.StatusText, ref prebreakDone );
 						
 						if( info )
 						{
@@ -686,8 +683,8 @@ public class SurvivalEvent : ScriptableObject
 					if( thisEffect ){
 
 						if( useDescriptionIfEffects && successCount == 0){
-							SurvivalGUI.StatusText.Append(Settings.Data.LocalizationManager.GetValue(GetRandomDescription()));
-							SurvivalGUI.AddLineBreak( SurvivalGUI.StatusText, 2, true, true );
+							gui.StatusText.Append(Settings.Data.LocalizationManager.GetValue(GetRandomDescription()));
+							SurvivalGUI.AddLineBreak( gui.StatusText, 2, true, true );
 						}
 						
 						string effectDesc = _failEffects[i].Description;
@@ -701,10 +698,10 @@ public class SurvivalEvent : ScriptableObject
 								
 								if( prebreakDone )
 								{
-									SurvivalGUI.StatusText.Append( SUPPLY_OUTRO );;
+									gui.StatusText.Append( SUPPLY_OUTRO );
 								}
 								
-								SurvivalGUI.AddLineBreak( SurvivalGUI.StatusText, 2, true, true );
+								SurvivalGUI.AddLineBreak( gui.StatusText, 2, true, true );
 								
 								prebreakDone = false;
 								totalInfoEffects = 0;
@@ -712,12 +709,12 @@ public class SurvivalEvent : ScriptableObject
 							
 							effectsSinceLastPrebreak ++;
 							
-							SurvivalGUI.StatusText.Append(Settings.Data.LocalizationManager.GetValue(effectDesc));
+							gui.StatusText.Append(Settings.Data.LocalizationManager.GetValue(effectDesc));
 							
 							TryToRecordStory( _failEffects[i] );
 						}
 						
-						bool info = TryToShowSupplyInfo( _failEffects[i], SurvivalGUI.StatusText, ref prebreakDone );
+						bool info = TryToShowSupplyInfo( _failEffects[i], gui.StatusText, ref prebreakDone );
 						
 						if( info )
 						{
@@ -732,12 +729,12 @@ public class SurvivalEvent : ScriptableObject
 		
 		if( effectsSinceLastPrebreak > 0 )
 		{
-			if( TryToShowSupplyInfo( SurvivalGUI.StatusText, ref prebreakDone ) || prebreakDone )
+			if( TryToShowSupplyInfo( gui.StatusText, ref prebreakDone ) || prebreakDone )
 			{
-				SurvivalGUI.StatusText.Append( SUPPLY_OUTRO );
+				gui.StatusText.Append( SUPPLY_OUTRO );
 			}
 			
-			SurvivalGUI.AddLineBreak( SurvivalGUI.StatusText, 2, true, true );
+			SurvivalGUI.AddLineBreak( gui.StatusText, 2, true, true );
 		}
 		
 		return successCount;
@@ -987,7 +984,7 @@ public class SurvivalEvent : ScriptableObject
 		
 		if( day >= _canOccurFromDay && day <= _canOccurToDay )
 		{
-			return ( _nextOcurrenceDay == 0 || !( _nextOcurrenceDay > day ) );
+			return ( _nextOcurrenceDay == 0 || _nextOcurrenceDay <= day );
 		}
 		
 		return false;

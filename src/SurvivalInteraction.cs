@@ -89,7 +89,7 @@ public class SurvivalInteraction
         get { return _primaryInteraction; }
     }
 
-    public void Run(StringBuilder s1, StringBuilder s2)
+    public void Run(StringBuilder title, StringBuilder body)
     {
         string result = string.Empty;
         // The cooldown uses the delay from before this run. A clip length stored by the sound
@@ -118,13 +118,13 @@ public class SurvivalInteraction
                 ShowObject(this, _parameters);
                 break;
             case ESurvivalInteractionType.REPORT_FOOD:
-                ReportFood(this, _parameters, s1, s2);
+                ReportFood(this, _parameters, title, body);
                 break;
             case ESurvivalInteractionType.REPORT_WATER:
-                ReportWater(this, _parameters, s1, s2);
+                ReportWater(this, _parameters, title, body);
                 break;
             case ESurvivalInteractionType.REPORT_CHARACTER:
-                ReportCharacter(this, _parameters, s2);
+                ReportCharacter(this, _parameters, body);
                 break;
             case ESurvivalInteractionType.PLAY_SOUND_GROUP:
                 PlaySoundGroup(this, _parameters);
@@ -163,7 +163,7 @@ public class SurvivalInteraction
         // With standard processing off, the result is stored for LastResult but not shown now.
         if (_standardProcessing && !string.IsNullOrEmpty(result))
         {
-            s2.Append(result);
+            body.Append(result);
         }
     }
 
@@ -298,7 +298,7 @@ public class SurvivalInteraction
     /// Writes one line per condition into the body. A missing or dead character adds nothing.
     /// Dehydration replaces thirst, and starvation replaces hunger.
     /// </summary>
-    private static void ReportCharacter(SurvivalInteraction interaction, string[] parameters, StringBuilder s2)
+    private static void ReportCharacter(SurvivalInteraction interaction, string[] parameters, StringBuilder body)
     {
         if (ValidateParameters(parameters, false, 1, 1))
         {
@@ -307,45 +307,45 @@ public class SurvivalInteraction
             {
                 if (character.IsDehydrated())
                 {
-                    s2.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_dehydration"));
+                    body.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_dehydration"));
                 }
                 else if (character.IsThirsty())
                 {
-                    s2.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_thirsty"));
+                    body.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_thirsty"));
                 }
 
                 if (character.IsStarving())
                 {
-                    s2.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_starvation"));
+                    body.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_starvation"));
                 }
                 else if (character.IsHungry())
                 {
-                    s2.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_hungry"));
+                    body.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_hungry"));
                 }
 
                 if (character.Sick)
                 {
-                    s2.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_sick"));
+                    body.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_sick"));
                 }
 
                 if (character.Hurt)
                 {
-                    s2.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_hurt"));
+                    body.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_hurt"));
                 }
 
                 if (character.Crazy)
                 {
-                    s2.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_crazy"));
+                    body.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_crazy"));
                 }
 
                 if (character.Tired)
                 {
-                    s2.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_tired"));
+                    body.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_tired"));
                 }
 
                 if (character.Fatigued)
                 {
-                    s2.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_fatigued"));
+                    body.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_fatigued"));
                 }
             }
         }
@@ -355,21 +355,21 @@ public class SurvivalInteraction
     /// parameters[0] is the localization key for the title and parameters[1] the key for the
     /// amount's label.
     /// </summary>
-    private static void ReportFood(SurvivalInteraction interaction, string[] parameters, StringBuilder s1, StringBuilder s2)
+    private static void ReportFood(SurvivalInteraction interaction, string[] parameters, StringBuilder title, StringBuilder body)
     {
         if (ValidateParameters(parameters, false, 2, 2))
         {
-            s1.AppendFormat(SUPPLY_REPORT_FORMAT_INTRO, Settings.Data.LocalizationManager.GetValue(parameters[0]));
-            s2.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO, SurvivalControl.TheRationManager.FoodWithConsumption, Settings.Data.LocalizationManager.GetValue(parameters[1]));
+            title.AppendFormat(SUPPLY_REPORT_FORMAT_INTRO, Settings.Data.LocalizationManager.GetValue(parameters[0]));
+            body.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO, SurvivalControl.TheRationManager.FoodWithConsumption, Settings.Data.LocalizationManager.GetValue(parameters[1]));
         }
     }
 
-    private static void ReportWater(SurvivalInteraction interaction, string[] parameters, StringBuilder s1, StringBuilder s2)
+    private static void ReportWater(SurvivalInteraction interaction, string[] parameters, StringBuilder title, StringBuilder body)
     {
         if (ValidateParameters(parameters, false, 2, 2))
         {
-            s1.AppendFormat(SUPPLY_REPORT_FORMAT_INTRO, Settings.Data.LocalizationManager.GetValue(parameters[0]));
-            s2.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO, SurvivalControl.TheRationManager.WaterWithConsumption, Settings.Data.LocalizationManager.GetValue(parameters[1]));
+            title.AppendFormat(SUPPLY_REPORT_FORMAT_INTRO, Settings.Data.LocalizationManager.GetValue(parameters[0]));
+            body.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO, SurvivalControl.TheRationManager.WaterWithConsumption, Settings.Data.LocalizationManager.GetValue(parameters[1]));
         }
     }
 

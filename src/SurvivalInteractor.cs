@@ -10,7 +10,7 @@ using System.Collections.Generic;
 /// </summary>
 public class SurvivalInteractor : MonoBehaviour
 {
-    [System.Serializable]
+    [Serializable]
     private class BindedItems
     {
         public List<dfControl> _bindedItems;
@@ -40,8 +40,8 @@ public class SurvivalInteractor : MonoBehaviour
     private bool _followBindedItem;
 
     private dfControl _selfControl;
-    private StringBuilder _textBuilder1 = new StringBuilder();
-    private StringBuilder _textBuilder2 = new StringBuilder();
+    private StringBuilder _titleBuilder = new StringBuilder();
+    private StringBuilder _bodyBuilder = new StringBuilder();
     private bool _mouseUp = true;
     /// <summary>
     /// Double-click window in milliseconds.
@@ -79,7 +79,7 @@ public class SurvivalInteractor : MonoBehaviour
         // secondary interaction, and no second press gives a primary one after the window.
         if (_characterInteration)
         {
-            if (_mouseUp == true)
+            if (_mouseUp)
             {
                 _mouseUp = false;
                 StartCoroutine(DoubleClick(DateTime.Now));
@@ -99,7 +99,7 @@ public class SurvivalInteractor : MonoBehaviour
     {
         while ((DateTime.Now - tapTime).TotalMilliseconds < _doubleTapTime)
         {
-            if (_mouseUp == true)
+            if (_mouseUp)
             {
                 Activate(false);
                 yield break;
@@ -191,23 +191,23 @@ public class SurvivalInteractor : MonoBehaviour
         dfControl item = null;
         if (IsAvailable(ref item))
         {
-            // Builders are reused between clicks. Builder 1 holds the title, builder 2 the body.
-            if (_textBuilder1.Length > 0)
+            // Builders are reused between clicks.
+            if (_titleBuilder.Length > 0)
             {
-                _textBuilder1.Remove(0, _textBuilder1.Length);
+                _titleBuilder.Remove(0, _titleBuilder.Length);
             }
-            if (_textBuilder2.Length > 0)
+            if (_bodyBuilder.Length > 0)
             {
-                _textBuilder2.Remove(0, _textBuilder2.Length);
+                _bodyBuilder.Remove(0, _bodyBuilder.Length);
             }
 
             if (item != null && !string.IsNullOrEmpty(item.Tooltip))
             {
-                _textBuilder1.Append(Settings.Data.LocalizationManager.GetValue(item.Tooltip));
+                _titleBuilder.Append(Settings.Data.LocalizationManager.GetValue(item.Tooltip));
             }
             if (!string.IsNullOrEmpty(_customText))
             {
-                _textBuilder1.Append(Settings.Data.LocalizationManager.GetValue(_customText));
+                _titleBuilder.Append(Settings.Data.LocalizationManager.GetValue(_customText));
             }
 
             if (_interactions != null)
@@ -216,7 +216,7 @@ public class SurvivalInteractor : MonoBehaviour
                 {
                     if (_interactions[i].CanRun(primaryInteraction))
                     {
-                        _interactions[i].Run(_textBuilder1, _textBuilder2);
+                        _interactions[i].Run(_titleBuilder, _bodyBuilder);
                     }
                     else
                     {
@@ -224,7 +224,7 @@ public class SurvivalInteractor : MonoBehaviour
                         // same during cooldowns.
                         if (!string.IsNullOrEmpty(_interactions[i].LastResult))
                         {
-                            _textBuilder2.Append(_interactions[i].LastResult);
+                            _bodyBuilder.Append(_interactions[i].LastResult);
                         }
                     }
                 }
@@ -233,11 +233,11 @@ public class SurvivalInteractor : MonoBehaviour
             if (Settings.Data.DoesCurrentLanguageWordwrap())
             {
                 // ClearDelimiters returns a builder that replaces the field.
-                _textBuilder1 = WordWrapper.GetInstance().ClearDelimiters(_textBuilder1);
-                _textBuilder2 = WordWrapper.GetInstance().ClearDelimiters(_textBuilder2);
+                _titleBuilder = WordWrapper.GetInstance().ClearDelimiters(_titleBuilder);
+                _bodyBuilder = WordWrapper.GetInstance().ClearDelimiters(_bodyBuilder);
             }
 
-            SurvivalControl.ShowTooltip(true, _textBuilder1.ToString(), _textBuilder2.ToString());
+            SurvivalControl.ShowTooltip(true, _titleBuilder.ToString(), _bodyBuilder.ToString());
 
             return true;
         }

@@ -132,9 +132,9 @@ public class PauseMenuControl : MonoBehaviour
         }
     }
 
-    private void SetSliderValue(string name, float value)
+    private void SetSliderValue(string sliderName, float value)
     {
-        GameObject sliderObj = GameObject.Find(name);
+        GameObject sliderObj = GameObject.Find(sliderName);
         if (sliderObj != null)
         {
             dfSlider slider = sliderObj.GetComponent<dfSlider>();

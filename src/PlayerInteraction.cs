@@ -37,11 +37,11 @@ public class PlayerInteraction : MonoBehaviour
             _collectGUI.SetActive(challenge);
             if (challenge)
             {
-                foreach (GameObject it in GameSessionData.Instance.Setup.CollectItems)
+                foreach (GameObject template in GameSessionData.Instance.Setup.CollectItems)
                 {
-                    Item item = it.GetComponentInChildren<Item>();
+                    Item item = template.GetComponentInChildren<Item>();
                     // A setup's item is a template, not a pickable object of this scene.
-                    it.SetActive(false);
+                    template.SetActive(false);
                     if (item)
                     {
                         _toCollect.Add(item);

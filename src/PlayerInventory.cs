@@ -195,8 +195,7 @@ public class PlayerInventory : MonoBehaviour
         // that was filled.
         for (int i = 0; i < this._weight; i++)
         {
-            PlayerInventoryAction swapReport = this.GetSwapReport(i);
-            this.StartCoroutine(this.SetItemPreview(i, this._freeSlotIcon, swapReport, FULL_OPACITY));
+            this.StartCoroutine(this.SetItemPreview(i, this._freeSlotIcon, this.GetSwapReport(i), FULL_OPACITY));
         }
 
         this._items.Clear();
@@ -239,7 +238,7 @@ public class PlayerInventory : MonoBehaviour
     /// 0.75s before checking fullness, so the full warning comes after the last icon appears.
     /// Indexes past 3 change no slot.
     /// </summary>
-    private IEnumerator SetItemPreview(int index, string name, PlayerInventoryAction swapReport, float opacity)
+    private IEnumerator SetItemPreview(int index, string iconName, PlayerInventoryAction swapReport, float opacity)
     {
         if (swapReport != null)
             swapReport();
@@ -248,19 +247,19 @@ public class PlayerInventory : MonoBehaviour
         switch (index)
         {
             case 0:
-                this._item1 = name;
+                this._item1 = iconName;
                 this._item1Opacity = opacity;
                 break;
             case 1:
-                this._item2 = name;
+                this._item2 = iconName;
                 this._item2Opacity = opacity;
                 break;
             case 2:
-                this._item3 = name;
+                this._item3 = iconName;
                 this._item3Opacity = opacity;
                 break;
             case 3:
-                this._item4 = name;
+                this._item4 = iconName;
                 this._item4Opacity = opacity;
                 break;
         }
@@ -282,19 +281,19 @@ public class PlayerInventory : MonoBehaviour
     /// slot. An item of weight 3 added at weight 1 shows its icon in slot 1 and fills slots 2 and 3
     /// as blocked.
     /// </summary>
-    private void ShowItem(string showName, int weight)
+    private void ShowItem(string iconName, int weight)
     {
         int index = this._weight;
         int additionalWeight = weight - 1;
 
-        this.StartCoroutine(this.SetItemPreview(index, showName, this.GetSwapReport(index), FULL_OPACITY));
+        this.StartCoroutine(this.SetItemPreview(index, iconName, this.GetSwapReport(index), FULL_OPACITY));
 
         if (additionalWeight > 0)
         {
             bool isBlockedIconMissing = string.IsNullOrEmpty(this._blockedSlotIcon);
             // With no blocked icon set, the extra slots repeat the item's own icon at reduced
             // opacity.
-            string icon = isBlockedIconMissing ? showName : this._blockedSlotIcon;
+            string icon = isBlockedIconMissing ? iconName : this._blockedSlotIcon;
             float opacity = isBlockedIconMissing ? PARTIAL_OPACITY : FULL_OPACITY;
 
             index++;

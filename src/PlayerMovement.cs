@@ -134,9 +134,7 @@ public class PlayerMovement : MonoBehaviour
         MainSpeed = new Vector2(_sideMoveSpeed, _backMoveSpeed);
         RunSpeed = new Vector2(_sideMoveSpeed, _forwardMoveSpeed);
 
-        var rot = transform.eulerAngles;
-
-        TargetRotation = CurrentRotation = rot.y;
+        TargetRotation = CurrentRotation = transform.eulerAngles.y;
 
         joysticSensitivity = Settings.Data.ControlModeRotationSensitivity / 8;
 
@@ -194,9 +192,7 @@ public class PlayerMovement : MonoBehaviour
         if (body == null || body.isKinematic)
             return;
 
-        var useSpeed = _pushPower;
-
-        body.AddForce(hit.moveDirection * useSpeed, ForceMode.Impulse);
+        body.AddForce(hit.moveDirection * _pushPower, ForceMode.Impulse);
 
         if (_collisionEffect != null && _nextCollisionEffectTime <= Time.time && Random.Range(0, 100) < _chanceToCollideWithEffect)
         {
@@ -271,18 +267,18 @@ public class PlayerMovement : MonoBehaviour
             StopMovement(false, false);
     }
 
-    public void StopMovement(bool forward, bool strafe)
+    public void StopMovement(bool keepForward, bool keepStrafe)
     {
-        if (!forward && !strafe)
+        if (!keepForward && !keepStrafe)
             animator.SetBool("running", false);
 
-        if (!forward)
+        if (!keepForward)
         {
             _currentMoveSpeed = 0;
             ActivateSmokeTrail(false);
         }
 
-        if (!strafe)
+        if (!keepStrafe)
         {
             _currentStrafeSpeed = 0;
         }

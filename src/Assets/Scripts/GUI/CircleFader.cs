@@ -68,24 +68,24 @@ namespace Assets.Scripts.GUI
             circleFaderMaterial = null;
         }
 
-        public void SetRadius(float _radius)
+        public void SetRadius(float radius)
         {
-            _currentRadius = _radius;
+            _currentRadius = radius;
 
             if (!circleFaderMaterial)
             {
                 Start();
             }
             
-            circleFaderMaterial.SetFloat(_radiusPropertyName, _radius);
+            circleFaderMaterial.SetFloat(_radiusPropertyName, radius);
             // Also set on the image's current material, in case it differs from the one created
             // here.
-            _image.material.SetFloat(_radiusPropertyName, _radius);
+            _image.material.SetFloat(_radiusPropertyName, radius);
 
             if (_eventSystem)
             {
                 // Input is blocked until the circle is fully open, with a radius of 1 or more.
-                _eventSystem.enabled = (_radius >= 1.0f);
+                _eventSystem.enabled = (radius >= 1.0f);
             }
         }
 

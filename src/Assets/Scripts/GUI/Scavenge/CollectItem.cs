@@ -21,7 +21,7 @@ namespace Assets.Scripts.GUI.Scavenge {
         /// <summary>
         /// SmoothDamp velocity kept between frames, reset for each new slide.
         /// </summary>
-        Vector3 Velocity = Vector2.zero;
+        Vector3 Velocity = Vector3.zero;
 
         public Item Item { get; private set; }
 
@@ -68,7 +68,7 @@ namespace Assets.Scripts.GUI.Scavenge {
         }
         
         private IEnumerator SetPosition(Vector2 newPosition) {
-            Velocity = Vector2.zero;
+            Velocity = Vector3.zero;
             // Stops within 0.1 units of the target without snapping to it.
             while (Vector2.Distance(rectTransform.anchoredPosition, newPosition) > 0.1f) {
                 rectTransform.anchoredPosition = Vector3.SmoothDamp(rectTransform.anchoredPosition, newPosition, ref Velocity, 0.35f);

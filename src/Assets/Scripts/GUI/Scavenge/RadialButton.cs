@@ -24,7 +24,7 @@ namespace Assets.Scripts.GUI.Scavenge {
         /// <summary>
         /// No-op defaults let these be invoked without null checks; subscribers add with +=.
         /// </summary>
-        public Action<float> onProgress = (proggres) => { };
+        public Action<float> onProgress = (progress) => { };
         public Action onMouseDown = () => { };
         public Action onMouseUp = () => { };
 

@@ -22,11 +22,11 @@ namespace Assets.Scripts.Gameplay.Scavenge.Inputs
 
         public void Awake()
         {
-            onDrag += new Vector2Target(JoysticPanel_onDrag);
+            onDrag += JoysticPanel_onDrag;
 
-            onBeginDrag += new Vector2Target(JoysticPanel_onBeginDrag);
+            onBeginDrag += JoysticPanel_onBeginDrag;
 
-            onEndDrag += new Vector2Target(JoysticPanel_onEndDrag);
+            onEndDrag += JoysticPanel_onEndDrag;
 
             Target = Vector2.zero;
         }

@@ -79,20 +79,20 @@ public class ConclusionControl : MonoBehaviour {
         string soundToPlay = null;
 
         if (GameSessionData.Instance.Setup.GameType == EGameType.SCAVENGE) {
-            soundToPlay = ("JingleDeath");
+            soundToPlay = "JingleDeath";
         } else if (GameSessionData.Instance.Conclusion.AbsenceFail) {
-            soundToPlay = ("JingleAbsence");
+            soundToPlay = "JingleAbsence";
         } else if (GameSessionData.Instance.Setup.IsChallengeGame() && GameSessionData.Instance.Conclusion.GoalAchieved) {
-            soundToPlay = ("JingleArmy");
+            soundToPlay = "JingleArmy";
         } else {
             if (GameSessionData.Instance.Conclusion.ControlCharsAlive) {
                 if (GameSessionData.Instance.Conclusion.GoalAchieved) {
                     switch (GameSessionData.Instance.Conclusion.Resolution) {
                         case EGameResolution.ARMY_RESCUE:
-                            soundToPlay = ("JingleArmy");
+                            soundToPlay = "JingleArmy";
                             break;
                         case EGameResolution.RECONSTRUCTION:
-                            soundToPlay = ("JinglePeople");
+                            soundToPlay = "JinglePeople";
                             break;
                         case EGameResolution.RAIDERS:
                             break;
@@ -100,15 +100,15 @@ public class ConclusionControl : MonoBehaviour {
                 } else if (GameSessionData.Instance.Conclusion.GoalFailed) {
                     switch (GameSessionData.Instance.Conclusion.Resolution) {
                         case EGameResolution.RAIDERS:
-                            soundToPlay = ("JingleRaiders");
+                            soundToPlay = "JingleRaiders";
                             break;
                     }
                 } else {
                     // Neither achieved nor failed counts as a death ending.
-                    soundToPlay = ("JingleDeath");
+                    soundToPlay = "JingleDeath";
                 }
             } else {
-                soundToPlay = ("JingleDeath");
+                soundToPlay = "JingleDeath";
             }
         }
 
@@ -130,29 +130,29 @@ public class ConclusionControl : MonoBehaviour {
 		GenerateConclusionStats();
         // The portrait and stayedAlive read this value before the CHALLENGE_SURVIVAL branch
         // overwrites it, so keep them above that branch.
-        bool flag = GameSessionData.Instance.GotToBunker && GameSessionData.Instance.Conclusion.ControlCharsAlive;
+        bool controlCharsAlive = GameSessionData.Instance.GotToBunker && GameSessionData.Instance.Conclusion.ControlCharsAlive;
         if (_ted != null) {
-            _ted.enabled = flag && GameSessionData.Instance.Conclusion.HasSurvived("dad");
+            _ted.enabled = controlCharsAlive && GameSessionData.Instance.Conclusion.HasSurvived("dad");
         }
 
         bool failEnd = GameSessionData.Instance.Conclusion.GoalFailed;
         bool goalEnd = GameSessionData.Instance.Conclusion.GoalAchieved;
 
-        bool stayedAlive = flag && !failEnd;
+        bool stayedAlive = controlCharsAlive && !failEnd;
 
         if (_text != null) {
-			string aliveEnd = string.Empty;
+			string ending = string.Empty;
 			if (GameSessionData.Instance.Conclusion.AbsenceFail) {
-				aliveEnd = "absence";
+				ending = "absence";
 			} else if (GameSessionData.Instance.Setup.IsChallengeGame()) {
 				//check win
 				if (GameSessionData.Instance.Setup.GameType == EGameType.CHALLENGE_SURVIVAL) {
 					List<string> survived = GameSessionData.Instance.Conclusion.SurvivedChars;
-					flag = survived.Contains("dad") || survived.Contains("mom");
+					controlCharsAlive = survived.Contains("dad") || survived.Contains("mom");
 				}
-				aliveEnd = flag && goalEnd ? "win" : "fail";
+				ending = controlCharsAlive && goalEnd ? "win" : "fail";
 			} else {
-				aliveEnd = stayedAlive ? "alive" : "dead";
+				ending = stayedAlive ? "alive" : "dead";
 			}
 			// SCENARIO, TUTORIAL and any unlisted type keep "full".
 			string scenario = "full";
@@ -173,7 +173,7 @@ public class ConclusionControl : MonoBehaviour {
 			}
 			// The entry is keyed by scenario then ending, e.g. ("survival", "alive") or
 			// ("challenge", "fail").
-			_text.text = _texts.GetParametrisedEntry(entryParameters: new[] { scenario, aliveEnd }).ToUpper();
+			_text.text = _texts.GetParametrisedEntry(entryParameters: new[] { scenario, ending }).ToUpper();
 		}
 	}
 
@@ -185,7 +185,7 @@ public class ConclusionControl : MonoBehaviour {
 		StartCoroutine(GUIHelper.DoCircleFade(false, 1.5f, 0f, false, false, ExitToMenu));
 	}
 
-    public void ExitToMenu(bool flag) {
+    public void ExitToMenu(bool fadeIn) {
         // Conclusion data is cleared only after the fade-out has finished.
         GameSessionData.Instance.Conclusion.ClearConclusionData();
 		Loader.NextLevelName = "main_menu";
@@ -236,34 +236,34 @@ public class ConclusionControl : MonoBehaviour {
 	/// Adds the record.
 	/// </summary>
 	/// <param name="title">Title.</param>
-	/// <param name="val">Value.</param>
-	private void AddRecord(string title, object[] val, int column) {
-		if (!string.IsNullOrEmpty(title) && val != null && val.Length>0) {
-			string v = string.Format(title, val);
+	/// <param name="values">Values.</param>
+	private void AddRecord(string title, object[] values, int column) {
+		if (!string.IsNullOrEmpty(title) && values != null && values.Length>0) {
+			string line = string.Format(title, values);
 			// Splits at the last colon and skips it plus one space, e.g. "Days: 12" gives label
 			// "Days: " and value "12". With no colon, from is 1; a colon as the last character
 			// makes from exceed the length, and Substring throws.
-			int from = v.LastIndexOf(':') + 2;
-			string ss = v.Substring(from, v.Length - from);
-			v = v.Substring(0, from);
+			int from = line.LastIndexOf(':') + 2;
+			string value = line.Substring(from, line.Length - from);
+			line = line.Substring(0, from);
 
-			Text l = null;
-			Text c = null;
+			Text labelColumn = null;
+			Text valueColumn = null;
 
 			// Any column other than 0 goes to the right side.
 			if (column == 0) {
-				l = _conclusionLeftLabel;
-				c = _conclusionLeftValue;
+				labelColumn = _conclusionLeftLabel;
+				valueColumn = _conclusionLeftValue;
 			} else {
-				l = _conclusionRightLabel;
-				c = _conclusionRightValue;
+				labelColumn = _conclusionRightLabel;
+				valueColumn = _conclusionRightValue;
 			}
 
-			l.text += v;
-			l.text += "\n";
+			labelColumn.text += line;
+			labelColumn.text += "\n";
 
-			c.text += ss;
-			c.text += "\n";
+			valueColumn.text += value;
+			valueColumn.text += "\n";
 		}
 	}
 	#endregion

@@ -39,11 +39,11 @@ public class GameFlow : MonoBehaviour, IDestroyable
         _runTime = runTime > 0 ? runTime : difficulty.PrepareTime + difficulty.ScavengeTime;
         if (session.Setup.GameType == EGameType.CHALLENGE_SCAVENGE)
         {
-            foreach (GameObject it in session.Setup.CollectItems)
+            foreach (GameObject template in session.Setup.CollectItems)
             {
                 // A template, not a pickable object of this scene.
-                it.SetActive(false);
-                _collectList.Add(it.GetComponent<Item>().SurvivalName);
+                template.SetActive(false);
+                _collectList.Add(template.GetComponent<Item>().SurvivalName);
             }
         }
     }
@@ -136,12 +136,12 @@ public class GameFlow : MonoBehaviour, IDestroyable
         }
     }
 
-    public void Restart(bool flag)
+    public void Restart(bool fadeIn)
     {
         ResetGame.RestartLevel();
     }
 
-    public void ExitGame(bool flag)
+    public void ExitGame(bool fadeIn)
     {
         LoadLevel("main_menu", false);
     }

@@ -186,13 +186,13 @@ public class PlayerProfile
         out string achievementDescription, out string achievementImagePath, out string achievementRewardText)
     {
         TextEntry entry = Achievements.Entries[id];
-        string[] p = entry.Parameters;
+        string[] parameters = entry.Parameters;
         LocalizationManager texts = Settings.Data.LocalizationManager;
         achievementStringID = entry.Text;
-        achievementName = localize ? texts.GetValue(p[0]) : p[0];
-        achievementDescription = localize ? texts.GetValue(p[1]) : p[1];
-        achievementImagePath = p[2];
-        achievementRewardText = localize ? texts.GetValue(p[3]) : p[3];
+        achievementName = localize ? texts.GetValue(parameters[0]) : parameters[0];
+        achievementDescription = localize ? texts.GetValue(parameters[1]) : parameters[1];
+        achievementImagePath = parameters[2];
+        achievementRewardText = localize ? texts.GetValue(parameters[3]) : parameters[3];
     }
 
     public void GetUnlocks(EGameUnlockType type, string target, out GameUnlock[] unlocks)

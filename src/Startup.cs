@@ -68,7 +68,7 @@ public class Startup : MonoBehaviour {
     void OnApplicationFocus(bool focus)
     {
         // Loads only when focus returns after being lost, and only once a fetch has begun.
-        if(Focused == false && focus && Fetched)
+        if(!Focused && focus && Fetched)
         {
             Load();
         }

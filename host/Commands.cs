@@ -37,14 +37,14 @@ public static class Commands
                 case "wait": Wait(float.Parse(rest, CultureInfo.InvariantCulture)); break;
                 case "frames": for (int i = int.Parse(rest); i > 0 && !Engine.QuitRequested; i--) Frame(); break;
                 case "key": Key(Enum.Parse<KeyCode>(rest, true)); break;
-                case "click": Input(rest, Click); break;
-                case "down": Input(rest, go => Report(go.name, (_held = EventSystem.Down(go, Point(go)) ? go : null) != null)); break;
+                case "click": SendTo(rest, Click); break;
+                case "down": SendTo(rest, go => Report(go.name, (_held = EventSystem.Down(go, Point(go)) ? go : null) != null)); break;
                 case "up": _held = null; Report("up (nothing held?)", EventSystem.Up()); Frame(); break;
                 case "drag": Drag(string.Join(" ", words, 1, words.Length - 3), Number(words[^2]), Number(words[^1])); break;
-                case "hit": Input(rest, Hit); break;
-                case "touch": UnityEngine.Input.touchCount = 1; Frame(); UnityEngine.Input.touchCount = 0; break;
+                case "hit": SendTo(rest, Hit); break;
+                case "touch": Input.touchCount = 1; Frame(); Input.touchCount = 0; break;
                 case "focus" when rest == "on" || rest == "off": Engine.SetFocus(rest == "on"); Frame(); break;
-                case "orient": UnityEngine.Input.deviceOrientation = Enum.Parse<DeviceOrientation>(rest, true); Frame(); break;
+                case "orient": Input.deviceOrientation = Enum.Parse<DeviceOrientation>(rest, true); Frame(); break;
                 case "show": Show(); break;
                 case "scene": Console.WriteLine(SceneManager.GetActiveScene().name); break;
                 default: Console.WriteLine(Help); break;
@@ -113,7 +113,7 @@ public static class Commands
         return visible;
     }
 
-    static void Input(string name, Action<GameObject> send)
+    static void SendTo(string name, Action<GameObject> send)
     {
         GameObject go = Find(name);
         if (go == null || !Visible(go))
@@ -135,22 +135,22 @@ public static class Commands
 
     static void Key(KeyCode key)
     {
-        UnityEngine.Input.SetKey(key, true);
+        Input.SetKey(key, true);
         Frame();
-        UnityEngine.Input.SetKey(key, false);
+        Input.SetKey(key, false);
         Frame();
     }
 
     // A mouse-down script (Unity's OnMouseDown), a Daikon Forge control, or else the UI under the pointer.
     static void Click(GameObject go)
     {
-        bool mouseDown = false;
+        bool hasMouseDown = false;
         foreach (MonoBehaviour script in go.GetComponents<MonoBehaviour>())
         {
-            mouseDown |= script.isActiveAndEnabled && script.GetType().GetMethod("OnMouseDown",
+            hasMouseDown |= script.isActiveAndEnabled && script.GetType().GetMethod("OnMouseDown",
                 BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null;
         }
-        if (mouseDown)
+        if (hasMouseDown)
         {
             go.SendMessage("OnMouseEnter");
             go.SendMessage("OnMouseDown");
@@ -158,9 +158,9 @@ public static class Commands
         dfControl control = go.GetComponent<dfControl>();
         if (control != null)
         {
-            Report(go.name, control.DoClick() || mouseDown);
+            Report(go.name, control.DoClick() || hasMouseDown);
         }
-        else if (!mouseDown)
+        else if (!hasMouseDown)
         {
             Report(go.name, EventSystem.Click(go, Point(go)));
         }
@@ -169,7 +169,7 @@ public static class Commands
     // A Daikon Forge slider takes the drag from its input manager; the rest from the held pointer.
     static void Drag(string name, float dx, float dy)
     {
-        Input(name, go =>
+        SendTo(name, go =>
         {
             dfSlider slider = go.GetComponent<dfSlider>();
             if (slider != null)

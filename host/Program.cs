@@ -29,10 +29,10 @@ public static class Program
             lines.CompleteAdding();
         }) { IsBackground = true }.Start();
         // At a terminal the game runs in real time between commands; piped input runs only by its commands.
-        int idle = Console.IsInputRedirected ? Timeout.Infinite : 0;
+        int takeTimeout = Console.IsInputRedirected ? Timeout.Infinite : 0;
         while (!Engine.QuitRequested)
         {
-            if (lines.TryTake(out string line, idle))
+            if (lines.TryTake(out string line, takeTimeout))
             {
                 if (!Commands.Run(line)) break;
             }

@@ -69,7 +69,7 @@ public static partial class Scenes
             DifficultyButtons levels = Kit.Add<DifficultyButtons>("DifficultyButtons", difficulty);
             foreach (string level in new[] { "easy", "normal", "hard" })
             {
-                Button button = Btn(char.ToUpper(level[0]) + level.Substring(1) + "Button", levels, level.ToUpper());
+                Button button = Btn(Title(level) + "Button", levels, level.ToUpper());
                 Kit.Set(levels, level + "Button", button);
                 Kit.Set(levels, level + "ButtonText", button.GetComponent<Wrapped>());
             }

@@ -4,7 +4,7 @@ using System.Linq;
 using Assets.Scripts.GUI;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Type = ESurvivalInteractionType;
+using InteractionType = ESurvivalInteractionType;
 
 public static partial class Scenes
 {
@@ -41,31 +41,31 @@ public static partial class Scenes
         {
             Df<dfSprite>("item_" + item, bunker, false);
         }
-        Interactor(Df<dfSprite>("food_shelf", bunker), control, null, Act(Type.REPORT_FOOD, "srv_report_food", "srv_report_food_amount"));
-        Interactor(Df<dfSprite>("water_shelf", bunker), control, null, Act(Type.REPORT_WATER, "srv_report_water", "srv_report_water_amount"));
+        Interactor(Df<dfSprite>("food_shelf", bunker), control, null, Act(InteractionType.REPORT_FOOD, "srv_report_food", "srv_report_food_amount"));
+        Interactor(Df<dfSprite>("water_shelf", bunker), control, null, Act(InteractionType.REPORT_WATER, "srv_report_water", "srv_report_water_amount"));
         dfSprite radio = (dfSprite)bunker.Find("item_radio");
         // Static, or a broadcast: (clip, on days that are a multiple of this, on this click of the day).
-        SurvivalInteraction broadcasts = Act(Type.PLAY_RADIO, "RadioStatic", "RadioBroadcast1", "2", "1", "RadioBroadcast2", "3", "2", "RadioBroadcast3", "4", "3");
+        SurvivalInteraction broadcasts = Act(InteractionType.PLAY_RADIO, "RadioStatic", "RadioBroadcast1", "2", "1", "RadioBroadcast2", "3", "2", "RadioBroadcast3", "4", "3");
         Interactor(radio, control, "srv_obj_radio", broadcasts).Bound(radio);
         dfSprite fan = Df<dfSprite>("fan", bunker);
         dfTweenPlayableBase spin = fan.gameObject.AddComponent<dfTweenPlayableBase>();
         Kit.Set(gui, "_fanCycle", spin);
         Kit.Set(gui, "_fanRunner", spin);
-        Interactor(fan, control, "srv_obj_fan", Act(Type.TOGGLE_FAN));
+        Interactor(fan, control, "srv_obj_fan", Act(InteractionType.TOGGLE_FAN));
         Kit.Set(gui, "_lights", Df<dfSprite>("lights", bunker));
-        Interactor(Df<dfSprite>("lamp", bunker), control, "srv_obj_lights", Act(Type.FLICKER_LIGHTS));
+        Interactor(Df<dfSprite>("lamp", bunker), control, "srv_obj_lights", Act(InteractionType.FLICKER_LIGHTS));
         dfSprite map = Df<dfSprite>("map", bunker);
         Df<dfSprite>("marker", map, false);
-        Interactor(map, control, "srv_obj_map", Act(Type.MAP_MARK));
+        Interactor(map, control, "srv_obj_map", Act(InteractionType.MAP_MARK));
         dfSprite fly = Df<dfSprite>("fly", bunker);
         fly.gameObject.AddComponent<Fly>();
         fly.gameObject.SetActive(false);
         Kit.Set(gui, "_fly", fly);
-        Interactor(fly, control, "srv_obj_fly", Act(Type.KILL_FLY));
-        SurvivalInteraction thoughts = Act(Type.GET_RANDOM_TEXT);
+        Interactor(fly, control, "srv_obj_fly", Act(InteractionType.KILL_FLY));
+        SurvivalInteraction thoughts = Act(InteractionType.GET_RANDOM_TEXT);
         Kit.Set(thoughts, "_textData", Resources.Load<TextCollection>("Texts/BunkerThoughts"));
         Interactor(Df<dfSprite>("wall", bunker), control, null, thoughts);
-        Interactor(Df<dfSprite>("door", bunker), control, null, Act(Type.PLAY_SOUND, "BunkerDoorOpen"));
+        Interactor(Df<dfSprite>("door", bunker), control, null, Act(InteractionType.PLAY_SOUND, "BunkerDoorOpen"));
         Kit.Set(gui, "_dust", Kit.Obj("dust", null, false));
         dfAtlas hats = Kit.Add<dfAtlas>("hats", root);
         Kit.Set(gui, "_additionalContentAtlases", new List<dfAtlas> { hats });
@@ -218,9 +218,9 @@ public static partial class Scenes
         {
             part.Tooltip = "ev_" + name;
         }
-        SurvivalInteraction hat = Act(Type.CHANGE_HAT, name);
+        SurvivalInteraction hat = Act(InteractionType.CHANGE_HAT, name);
         Kit.Set(hat, "_primaryInteraction", false);
-        Kit.Set(Interactor(body, control, null, Act(Type.REPORT_CHARACTER, name), hat).Bound(bound.ToArray()), "_characterInteration", true);
+        Kit.Set(Interactor(body, control, null, Act(InteractionType.REPORT_CHARACTER, name), hat).Bound(bound.ToArray()), "_characterInteration", true);
         Sprites(bunker, false, name + "_decor1", name + "_decor2");
     }
 
@@ -253,7 +253,7 @@ public static partial class Scenes
         return Kit.Set(interactor, "_bindedItems", items);
     }
 
-    static SurvivalInteraction Act(Type type, params string[] parameters)
+    static SurvivalInteraction Act(InteractionType type, params string[] parameters)
     {
         return Kit.Set(Kit.Set(new SurvivalInteraction(), "_interactionType", type), "_parameters", parameters);
     }

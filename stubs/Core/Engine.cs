@@ -1,8 +1,8 @@
 // Stand-in for the Unity engine: the player loop (Engine), Time, Input, Application, Screen and Debug.
 //
 // What the host and the tests call:
-//   Engine.RegisterScene(name, builder)  a scene for SceneManager.LoadScene(name or build index = registration
-//                                        order); the builder creates the scene's objects and sets their fields.
+//   Engine.RegisterScene(name, builder)  a scene for SceneManager.LoadScene(name); the builder creates the
+//                                        scene's objects and sets their fields.
 //   Engine.Build(builder)                runs a builder the way a scene loads: Awake/OnEnable of the objects it
 //                                        creates wait until it returns (so serialized fields are set first).
 //   Engine.Prefab(gameObject)            takes an object and its children out of play (never updated or found):
@@ -28,7 +28,7 @@ namespace UnityEngine {
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Object> toDestroy = new List<Object>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal static int building;
+        internal static int buildDepth;
         static readonly Dictionary<(Type, string, bool), MethodInfo> methods = new Dictionary<(Type, string, bool), MethodInfo>();
 
         public static bool QuitRequested { get; internal set; }
@@ -36,13 +36,13 @@ namespace UnityEngine {
         public static void RegisterScene(string name, Action builder) { SceneManagement.SceneManager.Register(name, builder); }
 
         public static void Build(Action builder) {
-            building++;
+            buildDepth++;
             try {
                 builder();
             } finally {
-                building--;
+                buildDepth--;
             }
-            if (building == 0)
+            if (buildDepth == 0)
                 foreach (var b in Scripts())
                     if (!b.awoken && b.gameObject.activeInHierarchy) Wake(b);
         }
@@ -158,13 +158,11 @@ namespace UnityEngine {
         public static float time { get { return (float)now; } }
         public static float unscaledTime { get { return (float)unscaledNow; } }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1;
         public static int frameCount { get; private set; }
 
         internal static void Advance(float seconds) {
             frameCount++;
-            unscaledDeltaTime = seconds;
             unscaledNow += seconds;
             deltaTime = seconds * timeScale;
             now += deltaTime;
@@ -172,7 +170,7 @@ namespace UnityEngine {
 
         internal static void Clear() {
             now = unscaledNow = 0;
-            deltaTime = unscaledDeltaTime = 0;
+            deltaTime = 0;
             timeScale = 1;
             frameCount = 0;
         }
@@ -224,7 +222,6 @@ namespace UnityEngine {
 
         public static RuntimePlatform platform { get; set; } = OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer
             : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
 
         public static string persistentDataPath {
             get { Directory.CreateDirectory(_persistentDataPath); return _persistentDataPath; }

@@ -128,7 +128,7 @@ namespace UnityEngine {
             var before = Hierarchy().Where(g => g.activeInHierarchy).ToList();
             active = value;
             if (value) {
-                if (Engine.building == 0) foreach (var g in Hierarchy().Where(g => g.activeInHierarchy)) g.Wake();
+                if (Engine.buildDepth == 0) foreach (var g in Hierarchy().Where(g => g.activeInHierarchy)) g.Wake();
             } else {
                 foreach (var g in before) g.Sleep();
             }
@@ -170,7 +170,7 @@ namespace UnityEngine {
             }
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
-            if (c is MonoBehaviour b && activeInHierarchy && Engine.building == 0) Engine.Wake(b);
+            if (c is MonoBehaviour b && activeInHierarchy && Engine.buildDepth == 0) Engine.Wake(b);
             return c;
         }
 

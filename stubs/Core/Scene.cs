@@ -14,14 +14,13 @@ namespace UnityEngine {
 namespace UnityEngine.SceneManagement {
     public struct Scene {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
     }
 
     // A load happens at the start of the next frame: the old scene's objects (except DontDestroyOnLoad ones)
     // are destroyed and the scene's builder runs.
     public class SceneManager {
         static readonly List<(string name, Action builder)> scenes = new List<(string, Action)>();
-        static Scene active = new Scene { name = "", buildIndex = -1 };
+        static Scene active = new Scene { name = "" };
         static string pending;
         static AsyncOperation pendingOperation;
 
@@ -33,7 +32,6 @@ namespace UnityEngine.SceneManagement {
         public static Scene GetActiveScene() { return active; }
 
         public static void LoadScene(string sceneName) { Queue(sceneName, null); }
-        public static void LoadScene(int sceneBuildIndex) { Queue(scenes[sceneBuildIndex].name, null); }
 
         public static AsyncOperation LoadSceneAsync(string sceneName) {
             var operation = new AsyncOperation();
@@ -62,7 +60,7 @@ namespace UnityEngine.SceneManagement {
             pendingOperation = null;
             foreach (var g in Engine.Live().Where(g => g.transform.parent == null && !g.keep && !g.prefab).ToList())
                 Engine.DestroyNow(g);
-            active = new Scene { name = scenes[index].name, buildIndex = index };
+            active = new Scene { name = scenes[index].name };
             Engine.Build(scenes[index].builder);
             if (operation != null) {
                 operation.progress = 1;
@@ -72,7 +70,7 @@ namespace UnityEngine.SceneManagement {
 
         internal static void Clear() {
             scenes.Clear();
-            active = new Scene { name = "", buildIndex = -1 };
+            active = new Scene { name = "" };
             pending = null;
             pendingOperation = null;
         }

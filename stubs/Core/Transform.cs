@@ -39,7 +39,7 @@ namespace UnityEngine {
                 position = pos;
                 rotation = rot;
             }
-            if (!wasActive && gameObject.activeInHierarchy && Engine.building == 0)
+            if (!wasActive && gameObject.activeInHierarchy && Engine.buildDepth == 0)
                 foreach (var g in gameObject.Hierarchy()) if (g.activeInHierarchy) g.Wake();
         }
 

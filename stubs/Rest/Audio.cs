@@ -19,12 +19,6 @@ namespace UnityEngine
         }
     }
 
-    public static class AudioListener
-    {
-        public static bool pause { get; set; }
-        public static float volume { get; set; } = 1f;
-    }
-
     public sealed class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }

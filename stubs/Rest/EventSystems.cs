@@ -8,7 +8,6 @@ namespace UnityEngine.EventSystems
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
@@ -20,7 +19,6 @@ namespace UnityEngine.EventSystems
     {
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
     }
 
     public abstract class UIBehaviour : MonoBehaviour
@@ -69,7 +67,7 @@ namespace UnityEngine.EventSystems
 
         public static bool Down(GameObject target, Vector2 position)
         {
-            _pointer = new PointerEventData { position = position, pressPosition = position };
+            _pointer = new PointerEventData { position = position };
             _dragging = false;
             _pressed = Send<IPointerDownHandler>(target, h => h.OnPointerDown(_pointer)) ? target : null;
             return _pressed != null;

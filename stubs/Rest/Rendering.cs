@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: cameras, materials, blank sprites/textures, animators and particle systems.
+// Stand-in for the Unity engine: cameras, materials, blank sprites, animators and particle systems.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -17,14 +17,11 @@ namespace UnityEngine
 
     public sealed class Camera : Behaviour
     {
-        float _aspect;
-
         public float fieldOfView { get; set; } = 60f;
 
         public float aspect
         {
-            get { return _aspect > 0f ? _aspect : (float)Screen.width / Screen.height; }
-            set { _aspect = value; }
+            get { return (float)Screen.width / Screen.height; }
         }
 
         // The first enabled camera (objects carry no tags here).
@@ -83,12 +80,6 @@ namespace UnityEngine
     {
         public Sprite() { }
         public Sprite(string name) { this.name = name; }
-    }
-
-    public class Texture2D : Object
-    {
-        public Texture2D() { }
-        public Texture2D(string name) { this.name = name; }
     }
 
     public class Animator : Behaviour

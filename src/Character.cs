@@ -743,14 +743,14 @@ public class Character : ISaveable
 		_injuryChanged = (bool)bf.Deserialize(file);
 		_tirednessChanged = (bool)bf.Deserialize(file);
 		_deathChanged = (bool)bf.Deserialize(file);
-		string tag = bf.Deserialize(file) as string;
-		if (string.IsNullOrEmpty(tag))
+		string savedTag = bf.Deserialize(file) as string;
+		if (string.IsNullOrEmpty(savedTag))
 		{
 			_tag = null;
 		}
 		else
 		{
-			_tag = tag;
+			_tag = savedTag;
 		}
 		
 		Initialize(false, true, false);

@@ -448,18 +448,18 @@ public class MenuControl : MonoBehaviour
     {
         SetCurrnetMenuPanel(CurrentPanel.BackView);
     }
-    public void SetCurrnetMenuPanel(int newView)
+    public void SetCurrnetMenuPanel(int newPanel)
     {
-        SetCurrnetMenuPanel((EMenuCurrentView) newView);
+        SetCurrnetMenuPanel((EMenuCurrentView) newPanel);
     }
 
-    private void SetCurrnetMenuPanel(EMenuCurrentView newView)
+    private void SetCurrnetMenuPanel(EMenuCurrentView newPanel)
     {
-        var newPanel = GetPanel(newView);
-        if (newPanel != this.CurrentPanel)
+        var newView = GetPanel(newPanel);
+        if (newView != this.CurrentPanel)
         {
-            ChangeView(newPanel, this.CurrentPanel);
-            CurrentPanel = newPanel;
+            ChangeView(newView, this.CurrentPanel);
+            CurrentPanel = newView;
         }
     }
 
